@@ -1,0 +1,10 @@
+/// <summary>
+/// Separate leaderboard per difficulty, plus one for duros.
+/// </summary>
+public enum ArcadeLeaderboards
+{
+    EASY, 
+    MEDIUM, 
+    HARD, 
+    DUROS
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Single axis a mover acts along.
+/// </summary>
+public enum AxisToMove
+{
+    X,
+    Y,
+    Z
+}

@@ -1,0 +1,68 @@
+using System.Collections;
+
+using UnityEngine;
+using PixelCrushers.DialogueSystem;
+using UnityEngine.Localization;
+
+namespace CyvoDex.LAF
+{
+	/// <summary>
+	/// Hides the phone during conversations whose speaker name contains "Jes" or "Interfono", and
+	/// shows it for all others.
+	/// </summary>
+	public class SilverPhoneUI : MonoBehaviour
+	{
+        private DialogueSystemController controller;
+        [SerializeField] private GameObject phoneGO;
+
+        private void Awake()
+        {
+            controller = FindObjectOfType<DialogueSystemController>();
+
+            if (controller != null)
+            {
+                // Subscribed in Awake but removed in OnDisable, so re-enabling the object does not
+                // subscribe again.
+                controller.conversationEnded += OnConversationEnd;
+                controller.conversationStarted += OnConversationStart;
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (controller != null)
+            {
+                controller.conversationEnded -= OnConversationEnd;
+                controller.conversationStarted -= OnConversationStart;
+            }
+        }
+
+        private void OnConversationEnd(Transform t)
+        {
+        }
+
+        private void OnConversationStart(Transform t)
+        {
+            StartCoroutine(WaitCoroutine());
+        }
+
+        /// <summary>
+        /// Waits three frames so the conversation state and its first subtitle exist before they
+        /// are read.
+        /// </summary>
+        private IEnumerator WaitCoroutine()
+        {
+            yield return new WaitForEndOfFrame();
+            yield return new WaitForEndOfFrame();
+            yield return new WaitForEndOfFrame();
+            // Matching is by substring of the database name, so any speaker name containing these
+            // texts also hides the phone.
+            var space = controller.CurrentConversationState.subtitle.speakerInfo.nameInDatabase;
+            if (space.Contains("Jes") || space.Contains("Interfono")) {
+                phoneGO.SetActive(false);
+            } else {
+                phoneGO.SetActive(true);
+            }
+        }
+    }
+}

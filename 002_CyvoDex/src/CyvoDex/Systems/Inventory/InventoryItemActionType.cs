@@ -1,0 +1,11 @@
+namespace CyvoDex.Systems.Inventory
+{
+    /// <summary>
+    /// Chooses whether InventoryItemAction adds or removes its item.
+    /// </summary>
+    public enum InventoryItemActionType
+    {
+        ADD,
+        REMOVE
+    }
+}

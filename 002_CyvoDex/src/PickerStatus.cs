@@ -1,0 +1,9 @@
+/// <summary>
+/// Grab progression, from idle to holding.
+/// </summary>
+public enum PickerStatus
+{
+    IDLE,
+    GRABBING,
+    GRABBED
+}

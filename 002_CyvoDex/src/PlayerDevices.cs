@@ -1,0 +1,8 @@
+/// <summary>
+/// Set by PlayerDeviceManager; CONTROLLER hides the cursor in PauseMenu.
+/// </summary>
+public enum PlayerDevices
+{
+    KEYBOARD,
+    CONTROLLER
+}
