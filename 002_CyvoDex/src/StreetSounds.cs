@@ -35,8 +35,8 @@ public class StreetSounds : MonoBehaviour
 
     private AudioClip SelectBird()
     {
-        // DayStatus values below EVENING count as day.
-        if (dayTime.dayStatus < DayStatus.EVENING) // Day
+        // DayStatus values below DUSK count as day.
+        if (dayTime.dayStatus < DayStatus.DUSK) // Day
         {
             var newRandomIndex = Random.Range(0, dayBird.Length);
             return dayBird[newRandomIndex];

@@ -2,11 +2,6 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// DAY_NIGHT2 is never assigned by the cycle in SunLight.
-/// </summary>
-public enum DayStatus { DAY, DUSK, DAY_NIGHT2, NIGHT }
-
-/// <summary>
 /// Drives the sun light, ambient light and sky dome along a 0 to 1 day progress value, with an
 /// optional night swing afterwards.
 /// </summary>

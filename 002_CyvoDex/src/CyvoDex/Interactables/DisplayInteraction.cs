@@ -89,7 +89,7 @@ namespace CyvoDex.Interactables {
         /// again.
         /// </summary>
         private void Update() {
-            if (screenMode && playerDeviceManager.currentDevice == DeviceType.PC) {
+            if (screenMode && playerDeviceManager.currentDevice == PlayerDevices.KEYBOARD) {
                 SetCursor(true);
             }
         }

@@ -31,6 +31,8 @@ namespace CyvoDex.Systems
             // handlers.
             playerControls.UI.Back.performed += ctx => UserScapePerformed(ctx);
             playerControls.UI.Back.canceled += ctx => UserScapeCanceled(ctx);
+            playerControls.Gameplay.Inventory.performed += ctx => UserIventoryPerformed(ctx);
+            playerControls.Gameplay.Inventory.canceled += ctx => UserInventoryCanceled(ctx);
 
             inventoryRenderer = FindObjectOfType<InventoryRenderer>();
             pauseManager = FindObjectOfType<PauseManager>();

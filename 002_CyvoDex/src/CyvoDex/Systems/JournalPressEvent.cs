@@ -19,6 +19,8 @@ namespace CyvoDex.Systems
         protected void Awake()
         {
             playerControls = new PlayerControls();
+            playerControls.Gameplay.Journal.performed += ctx => OnKeyPressed();
+            playerControls.Gameplay.Journal.canceled += ctx => OnKeyCanceled();
         }
 
         private void OnKeyPressed()

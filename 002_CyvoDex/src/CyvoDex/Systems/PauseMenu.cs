@@ -102,6 +102,8 @@ namespace CyvoDex.Systems
             // release always resets it.
             playerControls.UI.Back.performed += ctx => userBack = ctx.ReadValueAsButton();
             playerControls.UI.Back.canceled += ctx => userBack = false;
+            playerControls.UI.Pause.performed += ctx => userPause = ctx.ReadValueAsButton();
+            playerControls.UI.Pause.canceled += ctx => userPause = false;
         }
 
         private void OnEnable()

@@ -13,6 +13,8 @@ namespace CyvoDex.UI {
 
         private void Awake() {
             playerControls = new PlayerControls();
+            playerControls.Gameplay.Journal.performed += UserJournalPerformed;
+            playerControls.Gameplay.Journal.canceled += UserJournalCanceled;
         }
 
         private void Start() {
@@ -31,9 +33,6 @@ namespace CyvoDex.UI {
             animator.SetTrigger("Show");
         }
 
-        /// <summary>
-        /// The journal handlers are not subscribed to any action here.
-        /// </summary>
         private void UserJournalPerformed(InputAction.CallbackContext context) {
             ShowCurrentQuest();
         }
