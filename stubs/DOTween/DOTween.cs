@@ -31,7 +31,7 @@ namespace DG.Tweening
         {
             apply ??= begin();
             elapsed += dt;
-            float f = duration <= 0 ? 1 : Mathf.Clamp01(elapsed / duration);
+            float f = elapsed >= duration - 1e-4f ? 1 : elapsed / duration; // frame sums of float time fall a hair short
             apply(f);
             if (f < 1) return;
             killed = true;

@@ -156,12 +156,13 @@ namespace UnityEngine.Localization.Components
     }
 }
 
+// The game only imports these two namespaces; a type in each makes them exist.
 namespace UnityEngine.Localization.SmartFormat.PersistentVariables
 {
-    public interface IVariable { }
+    internal interface IVariable { }
 }
 
 namespace UnityEngine.Localization.SmartFormat.Utilities
 {
-    public enum TimeSpanFormatOptions { InheritDefaults }
+    internal enum TimeSpanFormatOptions { InheritDefaults }
 }

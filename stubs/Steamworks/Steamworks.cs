@@ -23,9 +23,9 @@ namespace Steamworks
     public struct SteamAPICall_t { public ulong m_SteamAPICall; }
     public struct SteamLeaderboard_t { public ulong m_SteamLeaderboard; }
     public struct SteamLeaderboardEntries_t { public ulong m_SteamLeaderboardEntries; }
-    public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank, m_nScore, m_cDetails; }
+    public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank, m_nScore; }
     public struct LeaderboardFindResult_t { public SteamLeaderboard_t m_hSteamLeaderboard; public byte m_bLeaderboardFound; }
-    public struct LeaderboardScoreUploaded_t { public byte m_bSuccess, m_bScoreChanged; public SteamLeaderboard_t m_hSteamLeaderboard; public int m_nScore, m_nGlobalRankNew; }
+    public struct LeaderboardScoreUploaded_t { public byte m_bSuccess, m_bScoreChanged; }
     public struct LeaderboardScoresDownloaded_t { public SteamLeaderboard_t m_hSteamLeaderboard; public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries; public int m_cEntryCount; }
     public struct AvatarImageLoaded_t { public CSteamID m_steamID; public int m_iImage; }
     public struct GameOverlayActivated_t { public byte m_bActive; }
@@ -70,11 +70,10 @@ namespace Steamworks
             public readonly Dictionary<string, double> stats = new Dictionary<string, double>(), pending = new Dictionary<string, double>();
             public double Read(string key) => pending.TryGetValue(key, out double v) || stats.TryGetValue(key, out v) ? v : 0;
         }
-        internal class Board { public string name; public readonly List<(ulong user, int score)> entries = new List<(ulong, int)>(); }
 
         static readonly int[] avatarSizes = { 32, 64, 184 };
         internal static readonly Dictionary<ulong, User> users = new Dictionary<ulong, User>();
-        internal static readonly List<Board> boards = new List<Board>();
+        internal static readonly List<(string name, Dictionary<ulong, int> scores)> boards = new List<(string, Dictionary<ulong, int>)>();
         internal static readonly List<int> images = new List<int>();
         internal static ulong localId;
         internal static string language;
@@ -107,24 +106,18 @@ namespace Steamworks
 
         internal static User Find(CSteamID id) { _ = Me; return users.TryGetValue(id.m_SteamID, out User u) ? u : null; }
 
-        internal static Board BoardNamed(string name, bool create)
+        // A leaderboard's handle is its place in the list, from 1.
+        internal static Dictionary<ulong, int> BoardNamed(string name, bool create)
         {
-            Board b = boards.Find(x => x.name == name);
-            if (b == null && create) boards.Add(b = new Board { name = name });
-            return b;
+            int i = boards.FindIndex(x => x.name == name);
+            if (i < 0 && create) { boards.Add((name, new Dictionary<ulong, int>())); i = boards.Count - 1; }
+            return i < 0 ? null : boards[i].scores;
         }
-        internal static Board BoardOf(SteamLeaderboard_t h) { _ = Me; return h.m_SteamLeaderboard >= 1 && h.m_SteamLeaderboard <= (ulong)boards.Count ? boards[(int)h.m_SteamLeaderboard - 1] : null; }
-        internal static SteamLeaderboard_t Handle(Board b) => new SteamLeaderboard_t { m_SteamLeaderboard = (ulong)(boards.IndexOf(b) + 1) };
-
-        internal static void SetScore(Board b, ulong user, int score)
-        {
-            int i = b.entries.FindIndex(e => e.user == user);
-            if (i < 0) b.entries.Add((user, score)); else b.entries[i] = (user, score);
-        }
+        internal static Dictionary<ulong, int> BoardOf(SteamLeaderboard_t h) { _ = Me; return h.m_SteamLeaderboard >= 1 && h.m_SteamLeaderboard <= (ulong)boards.Count ? boards[(int)h.m_SteamLeaderboard - 1].scores : null; }
 
         // Highest score first; equal scores keep the order they were first entered in. Ranks are 1-based.
-        internal static List<LeaderboardEntry_t> Ranked(Board b) => b.entries.OrderByDescending(e => e.score)
-            .Select((e, i) => new LeaderboardEntry_t { m_steamIDUser = new CSteamID(e.user), m_nGlobalRank = i + 1, m_nScore = e.score }).ToList();
+        internal static List<LeaderboardEntry_t> Ranked(Dictionary<ulong, int> b) => b.OrderByDescending(e => e.Value)
+            .Select((e, i) => new LeaderboardEntry_t { m_steamIDUser = new CSteamID(e.Key), m_nGlobalRank = i + 1, m_nScore = e.Value }).ToList();
 
         internal static SteamAPICall_t Call(object result)
         {
@@ -229,33 +222,28 @@ namespace Steamworks
         public static SteamAPICall_t FindLeaderboard(string pchLeaderboardName)
         {
             _ = SteamClient.Me;
-            SteamClient.Board b = SteamClient.BoardNamed(pchLeaderboardName, false);
+            int i = SteamClient.boards.FindIndex(b => b.name == pchLeaderboardName);
             return SteamClient.Call(new LeaderboardFindResult_t
             {
-                m_hSteamLeaderboard = b == null ? default : SteamClient.Handle(b),
-                m_bLeaderboardFound = (byte)(b == null ? 0 : 1)
+                m_hSteamLeaderboard = new SteamLeaderboard_t { m_SteamLeaderboard = (ulong)(i + 1) },
+                m_bLeaderboardFound = (byte)(i < 0 ? 0 : 1)
             });
         }
 
         public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount)
         {
-            SteamClient.Board b = SteamClient.BoardOf(hSteamLeaderboard);
+            Dictionary<ulong, int> b = SteamClient.BoardOf(hSteamLeaderboard);
             if (b == null) return default;
-            int i = b.entries.FindIndex(e => e.user == SteamClient.localId);
-            bool changed = i < 0 || eLeaderboardUploadScoreMethod != ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest || nScore > b.entries[i].score;
-            if (changed) SteamClient.SetScore(b, SteamClient.localId, nScore);
-            return SteamClient.Call(new LeaderboardScoreUploaded_t
-            {
-                m_bSuccess = 1, m_bScoreChanged = (byte)(changed ? 1 : 0), m_hSteamLeaderboard = hSteamLeaderboard, m_nScore = nScore,
-                m_nGlobalRankNew = SteamClient.Ranked(b).Find(e => e.m_steamIDUser.m_SteamID == SteamClient.localId).m_nGlobalRank
-            });
+            bool changed = !b.TryGetValue(SteamClient.localId, out int old) || eLeaderboardUploadScoreMethod != ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest || nScore > old;
+            if (changed) b[SteamClient.localId] = nScore;
+            return SteamClient.Call(new LeaderboardScoreUploaded_t { m_bSuccess = 1, m_bScoreChanged = (byte)(changed ? 1 : 0) });
         }
 
         // Global: ranks start..end. Around user: offsets from the user's rank, the window shifted to stay on the board
         // (none if the user has no entry). Friends: the user's and the friends' entries, the range ignored.
         public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
         {
-            SteamClient.Board b = SteamClient.BoardOf(hSteamLeaderboard);
+            Dictionary<ulong, int> b = SteamClient.BoardOf(hSteamLeaderboard);
             if (b == null) return default;
             List<LeaderboardEntry_t> all = SteamClient.Ranked(b), rows;
             switch (eLeaderboardDataRequest)
@@ -320,12 +308,8 @@ namespace Steamworks
         }
 
         public static void AddLeaderboard(string name) => SteamClient.BoardNamed(name, true);
-        public static void SetLeaderboardScore(string board, ulong user, int score) => SteamClient.SetScore(SteamClient.BoardNamed(board, true), user, score);
-        public static int? GetLeaderboardScore(string board, ulong user)
-        {
-            foreach (var e in SteamClient.BoardNamed(board, false)?.entries ?? new()) if (e.user == user) return e.score;
-            return null;
-        }
+        public static void SetLeaderboardScore(string board, ulong user, int score) => SteamClient.BoardNamed(board, true)[user] = score;
+        public static int? GetLeaderboardScore(string board, ulong user) => SteamClient.BoardNamed(board, false)?.TryGetValue(user, out int s) == true ? s : null;
 
         // The Steam overlay opens or closes: GameOverlayActivated_t at the next RunCallbacks.
         public static void SetOverlayActive(bool active)

@@ -278,8 +278,9 @@ namespace UnityEngine
         internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (original is ScriptableObject so)
+            if (!(original is GameObject) && !(original is Component))
             {
+                Object so = original;
                 var copy = (Object)Activator.CreateInstance(so.GetType(), true);
                 map[so] = copy;
                 CopyFields(so, copy, typeof(Object), map);
