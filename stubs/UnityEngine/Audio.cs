@@ -37,7 +37,6 @@ namespace UnityEngine
         public int oneShotCount;
         bool playing;
         float oneShotLeft;
-        int lastFrame = -1;
 
         public bool isPlaying => isActiveAndEnabled && (playing || oneShotLeft > 0);
 
@@ -72,14 +71,16 @@ namespace UnityEngine
             else if (playOnAwake && gameObject.activeInHierarchy) Play();
         }
 
+        internal override void EngineActiveChanged(bool active)
+        {
+            if (!enabled) return;
+            if (!active) Stop();
+            else if (playOnAwake) Play();
+        }
+
         internal override void EngineUpdate(float dt, float unscaledDt)
         {
-            // First frame alive, or back after frames spent inactive: Unity's OnEnable (stop, then play on awake).
-            bool first = lastFrame < 0, back = !first && lastFrame != EngineLoop.Frame - 1;
-            lastFrame = EngineLoop.Frame;
             if (!enabled) return;
-            if (back) Stop();
-            if ((first || back) && playOnAwake && !playing) Play();
             if (AudioListener.pause && !ignoreListenerPause) return;
             oneShotLeft = Math.Max(0, oneShotLeft - unscaledDt);
             if (!playing) return;

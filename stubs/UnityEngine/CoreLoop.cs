@@ -141,7 +141,15 @@ namespace UnityEngine
         // ----- lifecycle -----
         internal static void Added(Component c)
         {
-            if (building == 0 && c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Wake(mb);
+            if (building > 0 || !c.gameObject.activeInHierarchy) return;
+            if (c is MonoBehaviour mb) Wake(mb); else Activate(c, true);
+        }
+
+        static void Activate(Component c, bool active)
+        {
+            if (c.engineActive == active) return;
+            c.engineActive = active;
+            c.EngineActiveChanged(active);
         }
 
         static void Wake(MonoBehaviour mb)
@@ -163,8 +171,9 @@ namespace UnityEngine
         {
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.activeInHierarchy)
-                    foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
-                        if (!mb.destroyed && go.activeInHierarchy && (!mb.awoken || (mb.enabledFlag && !mb.enableCalled))) Wake(mb);
+                    foreach (Component c in go.components.ToArray())
+                        if (!(c is MonoBehaviour mb)) { if (!c.destroyed && go.activeInHierarchy) Activate(c, true); }
+                        else if (!mb.destroyed && go.activeInHierarchy && (!mb.awoken || (mb.enabledFlag && !mb.enableCalled))) Wake(mb);
         }
 
         static void Disable(MonoBehaviour mb)
@@ -187,8 +196,9 @@ namespace UnityEngine
             void Walk(GameObject g) { list.Add(g); foreach (Transform t in g.transform.children.ToArray()) if (t.gameObject.activeSelfFlag) Walk(t.gameObject); }
             Walk(go);
             foreach (GameObject g in list)
-                foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray())
+                foreach (Component c in g.components.ToArray())
                 {
+                    if (!(c is MonoBehaviour mb)) { if (!c.destroyed && (!active || building == 0)) Activate(c, active); continue; }
                     if (mb.destroyed) continue;
                     if (active) { if (building == 0 && g.activeInHierarchy) Wake(mb); }
                     else

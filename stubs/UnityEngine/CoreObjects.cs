@@ -165,6 +165,9 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
         public void SendMessage(string name, object arg = null) => owner.SendMessage(name, arg);
+        internal bool engineActive;
+        // Called when the component's object becomes active in the hierarchy (Unity's native OnEnable/OnDisable).
+        internal virtual void EngineActiveChanged(bool active) { }
         internal virtual void EngineFixedStep(float dt) { }
         internal virtual void EngineUpdate(float dt, float unscaledDt) { }
     }
