@@ -65,7 +65,7 @@ public class AIElement : MonoBehaviour
                 }
             }
 
-            if (status == AIStatus.PATROL)
+            if (status == AIStatus.IDLE)
             {
                 // Only one patrol coroutine at a time; the coroutine clears this field when it
                 // ends.
@@ -77,7 +77,7 @@ public class AIElement : MonoBehaviour
             }
             else
             {
-                // Idle and scared states fall back to idle once the agent reaches its destination,
+                // Patrol and scared states fall back to idle once the agent reaches its destination,
                 // which then starts patrolling on the next frame.
                 if (!agent.pathPending)
                 {

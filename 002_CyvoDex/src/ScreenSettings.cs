@@ -85,6 +85,7 @@ public class ScreenSettings : MonoBehaviour
         vsyncAvailables.Add(0);
         vsyncAvailables.Add(1);
         vsyncAvailables.Add(2);
+        currentVsync = vsyncAvailables.IndexOf(SettingsManager.Instance.temporalConfigSettings.vsync);
 
         VsyncValueChangeCheck();
     }
@@ -254,8 +255,6 @@ public class ScreenSettings : MonoBehaviour
 
     public void ApplyVsync()
     {
-        // currentVsync starts at 0 rather than at the stored value, so the first arrow press is
-        // counted from "off".
         SettingsManager.Instance.temporalConfigSettings.vsync = vsyncAvailables[currentVsync];
         VsyncValueChangeCheck();
         RefreshRateValueChangeCheck();
