@@ -46,4 +46,29 @@ public class SavegameTests
         Assert.Equal(new[] { 3 }, save.GetStoryProgress().inventory);
         World.NoErrors();
     }
+
+    [Fact]
+    public void SteamSavegameIsPerUserAndSpendingUnlocksAchievement37()
+    {
+        // J8: with Steam the file is savegame-<steam id>.dat; spending 100000 unlocks achievement37.
+        World.Fresh(true);
+        var a37 = ScriptableObject.CreateInstance<AchievementInfoScriptableObject>();
+        a37.achievementID = "achievement37";
+        World.Make("Savegame", go => World.Events(go.AddComponent<SavegameManager>()));
+        World.Make("Steam", go => World.Events(go.AddComponent<SteamScript>()), typeof(SteamManager));
+        EngineLoop.Step();
+        World.Make("Achievements", go => go.AddComponent<AchievementsManager>().Set("achievements", new[] { a37 }));
+        SavegameManager save = SavegameManager.Instance;
+        save.IncreaseDuros(100000, false);
+        save.PayAmount(99999);
+        Assert.False(AchievementsManager.Instance.IsUnlocked("achievement37"));
+        save.PayAmount(1);
+        Assert.True(AchievementsManager.Instance.IsUnlocked("achievement37"));
+        Assert.True(File.Exists(Path.Combine(World.Data, "savegame-76561197960287930.dat")));
+        Assert.False(File.Exists(Path.Combine(World.Data, "savegame.dat")));
+        save.ReadSaveFile();
+        Assert.Equal(100000, save.GetStat("total_money_earned"));
+        Assert.True(AchievementsManager.Instance.IsUnlocked("achievement37"));
+        World.NoErrors();
+    }
 }

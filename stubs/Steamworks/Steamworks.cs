@@ -42,8 +42,9 @@ namespace Steamworks
             SteamClient.callbacks.Add(c);
             return c;
         }
-        internal static void Post(T value) => SteamClient.queue.Enqueue(() =>
+        internal static void Post(T value, int afterFrame = -1) => SteamClient.queue.Enqueue(() =>
         {
+            if (UnityEngine.Time.frameCount <= afterFrame) { Post(value, afterFrame); return; }
             foreach (object c in SteamClient.callbacks.ToArray()) if (c is Callback<T> cb) cb.func(value);
         });
     }
@@ -131,7 +132,7 @@ namespace Steamworks
         // What is queued while callbacks run waits for the next RunCallbacks, unless a handler calls RunCallbacks itself.
         internal static void Run() { for (int n = queue.Count; n > 0 && queue.Count > 0; n--) queue.Dequeue()(); }
 
-        // Small and medium avatars are at hand; a large one loads on first request (-1, then AvatarImageLoaded_t).
+        // Small and medium avatars are at hand; a large one loads on first request (-1, then AvatarImageLoaded_t in a later frame).
         internal static int Avatar(CSteamID id, int size)
         {
             User u = Find(id);
@@ -140,7 +141,7 @@ namespace Steamworks
             if (size == 2 && !u.largeLoaded)
             {
                 u.largeLoaded = true;
-                Callback<AvatarImageLoaded_t>.Post(new AvatarImageLoaded_t { m_steamID = id, m_iImage = u.avatars[size] });
+                Callback<AvatarImageLoaded_t>.Post(new AvatarImageLoaded_t { m_steamID = id, m_iImage = u.avatars[size] }, UnityEngine.Time.frameCount);
                 return -1;
             }
             return u.avatars[size];

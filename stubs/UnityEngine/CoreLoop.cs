@@ -83,7 +83,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Running()) Call(mb, "Update", null);
             RunInvokes();
             ResumeCoroutines(c => c.ReadyInUpdate());
-            while (context.queue.Count > 0) { var (cb, st) = context.queue.Dequeue(); Guard(() => cb(st)); }
+            for (int n = context.queue.Count; n > 0; n--) { var (cb, st) = context.queue.Dequeue(); Guard(() => cb(st)); }
             foreach (Component c in LiveComponents()) Guard(() => c.EngineUpdate(Time.deltaTime, Time.unscaledDeltaTime));
             Guard(() => Updated?.Invoke());
             foreach (MonoBehaviour mb in Running()) Call(mb, "LateUpdate", null);

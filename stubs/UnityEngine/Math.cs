@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector2/3, Quaternion, Mathf, Color, Gradient, Random, Rect, Bounds, Ray):
+// Stand-in for Unity's math types (Vector2/3, Quaternion, Mathf, Color, Gradient, Random, Bounds):
 // a plain replacement for this project's tests, not Unity's code. Left-handed, degrees, Euler order Z, X, Y.
 using System;
 using System.Globalization;
