@@ -110,7 +110,7 @@ public class HelperTests
         World.NoErrors();
     }
 
-    // J48: timed, trigger, force, particle, director and steps events fire when their condition is met.
+    // J48: timed, trigger, force, particle, director and player-steps events fire when their condition is met.
     [Fact]
     public void TimedAndPhysicsEvents()
     {
@@ -161,21 +161,13 @@ public class HelperTests
         Assert.False(fired.ContainsKey("played"));
         EngineLoop.Run(0.6f);
         Assert.True(fired.ContainsKey("played"));
-        World.NoErrors();
-    }
-
-    // J48: PlayerStepsEvent fires once the player has walked its distance.
-    [Fact]
-    public void PlayerStepsEventCountsWalkedPath()
-    {
-        World.Fresh();
         var player = Add<CyvoDex.Player.WalkingMovement>("Player", w => w.enabled = false).gameObject;
-        int away = 0;
-        Add<PlayerStepsEvent>("Steps", s => s.Set("metersAwayToTriggerEvent", 5f).Get<UnityEngine.Events.UnityEvent>("onStepsAway").AddListener(() => away++));
+        Add<PlayerStepsEvent>("Steps", s => s.Set("metersAwayToTriggerEvent", 5f).Get<UnityEngine.Events.UnityEvent>("onStepsAway").AddListener(Count("steps")));
         EngineLoop.Step();
         player.transform.position = new Vector3(3, 0, 0); EngineLoop.Step();
         player.transform.position = Vector3.zero; EngineLoop.Step();
-        Assert.Equal(1, away);
+        Assert.Equal(1, fired["steps"]);
+        World.NoErrors();
     }
 
     // J49: billboard, tweens, ad scroll, material swap, texture localization, saving indicator, fade and complete panel.
