@@ -107,10 +107,10 @@ public class PlayerTests
             EngineLoop.Run(0.2f);
             return body.position.z - z;
         }
-        Object.FindObjectOfType<Picker>().GetComponent<Rigidbody>().mass = 5;
+        Object.FindObjectOfType<Picker>().GetComponent<Rigidbody>().mass = 4;
         Mouse.current.Press(Mouse.current.leftButton);
         EngineLoop.Run(0.5f);
-        Assert.Equal(8.4f, Walk(Key.X), 0);
+        Assert.Equal(9f, Walk(Key.X), 0);
         Mouse.current.Release(Mouse.current.leftButton);
         EngineLoop.Run(0.5f);
         Assert.Equal(12f, Walk(Key.X), 0);
@@ -297,7 +297,10 @@ public class PlayerTests
         Assert.False(click.GetComponent<Collider>().enabled);
 
         (door, click, leaf, lever, lights) = Door();
+        int opened = 0;
+        door.onDoorOpen.AddListener(() => opened++);
         door.OpenDoorByCheckpoint();
+        Assert.Equal(1, opened);
         Assert.True(leaf.GetTrigger("Open"));
         Assert.Null(leaf.GetComponent<AudioSource>().clip);
         Assert.False(lever.GetComponent<Collider>().enabled);

@@ -550,7 +550,7 @@ public class AimManager : MonoBehaviour
         if (objectPicked != null && isHolding)
         {
             float objectMass = objectPicked.GetComponent<Rigidbody>().mass;
-            return objectPicked.GetComponent<Rigidbody>().mass + objectMass;
+            return objectMass;
         }
         return 0;
     }

@@ -119,7 +119,6 @@ public class ElectronicLockacleDoorLogic : MonoBehaviour
         // InteractionDoor would take the locked branch.
         doorStatus = DoorStatus.OPEN;
         DoorUnlocked();
-        interactabledoor.onClick.AddListener(InteractionDoor);
         interactabledoor.onClick.Invoke();
         interactabledoor.useOutline = false;
     }
