@@ -47,7 +47,9 @@ public class HelperTests
         var typewriter = Add<TextMeshProTypewriterEffect>("Typewriter");
         var controller = Add<DialogueSystemController>("Dialogue", c => c.subtitleTypewriter = typewriter);
         var phone = new GameObject("Phone");
-        Add<SilverPhoneUI>("PhoneUI", p => p.Set("phoneGO", phone));
+        var phoneUi = Add<SilverPhoneUI>("PhoneUI", p => p.Set("phoneGO", phone)).gameObject;
+        phoneUi.SetActive(false);
+        phoneUi.SetActive(true);
         var skip = Add<StandardUIContinueButtonSpeedUp>("Continue", b => b.typewriterEffect = typewriter);
         Add<SpeedUpText>("SpeedUp", s => s.Set("dialogueSystemSkip", skip).Set("controller", controller));
         DialogueManager.AddConversation("Call", ("Jes", "A long line that takes a while to type"), ("Silver", "Second"));

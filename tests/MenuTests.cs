@@ -84,6 +84,8 @@ public class MenuTests
         Assert.True(menu.gxSeelection.activeSelf && Object.FindObjectOfType<GxSettings>().isShown && !menu.gameSelection.activeSelf);
         menu.ShowControlsSettings();
         Assert.True(Object.FindObjectOfType<ControlsSettings>().isShown && !menu.saveButton.gameObject.activeSelf);
+        menu.ShowDisplaySettings();
+        Assert.True(Object.FindObjectOfType<ScreenSettings>().isShown && !Object.FindObjectOfType<ControlsSettings>().isShown);
         for (int i = 0; i < 2; i++)
         {
             Keyboard.current.Press(Key.Escape);
@@ -91,7 +93,7 @@ public class MenuTests
             Keyboard.current.Release(Key.Escape);
             EngineLoop.Step();
         }
-        Assert.False(menu.settingsPanel.activeSelf || menu.pausePanel.activeSelf || AudioListener.pause);
+        Assert.False(menu.settingsPanel.activeSelf || menu.pausePanel.activeSelf || AudioListener.pause || Object.FindObjectOfType<ScreenSettings>().isShown);
         Assert.Equal(1, Time.timeScale);
         EngineLoop.Run(1);
         InputSystem.RemoveDevice(pad);

@@ -177,6 +177,9 @@ public class SettingsTests
         Mouse.current.Press(Mouse.current.rightButton);
         EngineLoop.Step();
         Assert.Equal((true, false), (aim.Get<bool>("userGrab"), aim.Get<bool>("userThrow")));
+        game.mouseSlider.maxValue = game.gamePadSlider.maxValue = 100;
+        game.mouseSlider.value = 55; game.gamePadSlider.value = 66;
+        Assert.Equal((55, 66), (sm.gameSettings.mouseSensitivity, sm.gameSettings.gamePadSensitivity));
         game.SaveSettings();
         Assert.Equal("en", JsonUtility.FromJson<GameplaySettings>(File.ReadAllText(Path.Combine(World.Data, "GameSettings.json"))).language);
         World.NoErrors();

@@ -95,6 +95,7 @@ public class StoryTests
         var ch2 = ScriptableObject.CreateInstance<StoryChapterInfoScriptableObject>();
         ch2.storyChapter = StoryChapter.Chapter2;
         ch2.sceneToLoad = "Chapter2";
+        ch2.amountOfNotes = 4;
         ch2.chapterTitle = new LocalizedString("Chapters", "chapter2_title");
         ch2.chapterSubtitle = new LocalizedString("Chapters", "chapter2_subtitle");
         ch2.requiredInventoryItems = new List<InventoryItemScriptableObject> { item };
@@ -119,7 +120,7 @@ public class StoryTests
         Assert.True(open.interactable);
         save.SaveItemInInventory(old);
         open.Click();
-        Assert.Equal("Chapter 2", details.Get<TMP_Text>("titleText").text);
+        Assert.Equal(("Chapter 2", "4"), (details.Get<TMP_Text>("titleText").text, details.Get<TMP_Text>("maxNotes").text));
         select.Click();
         StoryProgress progress = save.GetStoryProgress();
         Assert.Equal(new[] { 5 }, progress.inventory);

@@ -299,6 +299,7 @@ public class GameSettings : MonoBehaviour
     /// </summary>
     public void MouseSensivityChange()
     {
+        SettingsManager.Instance.gameSettings.mouseSensitivity = (int)mouseSlider.value;
     }
 
     public void GamePadSpeedChange()

@@ -15,14 +15,13 @@ namespace CyvoDex.LAF
         private DialogueSystemController controller;
         [SerializeField] private GameObject phoneGO;
 
-        private void Awake()
+        private void OnEnable()
         {
             controller = FindObjectOfType<DialogueSystemController>();
 
             if (controller != null)
             {
-                // Subscribed in Awake but removed in OnDisable, so re-enabling the object does not
-                // subscribe again.
+                // Subscribed while enabled and removed in OnDisable.
                 controller.conversationEnded += OnConversationEnd;
                 controller.conversationStarted += OnConversationStart;
             }

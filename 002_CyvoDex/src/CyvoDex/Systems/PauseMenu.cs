@@ -317,9 +317,6 @@ namespace CyvoDex.Systems
             ShowGameSettings();
         }
 
-        /// <summary>
-        /// Display panel is not hidden here; it only closes when another panel is shown.
-        /// </summary>
         public void HideSettings(bool reloadParameters = true)
         {
             if (reloadParameters)
@@ -335,6 +332,7 @@ namespace CyvoDex.Systems
             HideGxSettings();
             HideSoundSettings();
             HideControlsSettings();
+            HideDisplaySettings();
             ShowMainMenu();
         }
 

@@ -57,6 +57,7 @@ namespace CyvoDex.Systems
             }
 
             currentCollectibles.text = current.ToString();
+            maxNotes.text = chapterInfo.amountOfNotes.ToString();
             currentNotes.text = SavegameManager.Instance.GetDurosEarned(chapterInfo.storyChapter).ToString();
         }
 
