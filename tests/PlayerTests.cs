@@ -221,6 +221,13 @@ public class PlayerTests
         Outlinable guided = World.Make("Guided", go => go.AddComponent<InteractableGuidedObject>().outlineColors = colors).GetComponent<Outlinable>();
         EngineLoop.Run(0.1f);
         Assert.True(guided.OutlineParameters.Color.a > 0.5f);
+        colors.interactableGuidedHoverColor = Color.red;
+        guided.GetComponent<InteractableGuidedObject>().OnHover();
+        EngineLoop.Run(0.1f);
+        Assert.Equal(Color.red, guided.OutlineParameters.Color);
+        guided.GetComponent<InteractableGuidedObject>().OnExit();
+        EngineLoop.Run(0.1f);
+        Assert.Equal(Color.white.r, guided.OutlineParameters.Color.r);
         guided.transform.position = new Vector3(30, 0, 0);
         EngineLoop.Run(0.1f);
         Assert.Equal(0f, guided.OutlineParameters.Color.a);

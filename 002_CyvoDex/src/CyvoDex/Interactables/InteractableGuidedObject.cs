@@ -109,12 +109,13 @@ namespace CyvoDex.Interactables
         }
 
         /// <summary>
-        /// Never sets status back to IDLE, unlike the base OnExit, and does not turn the outline
-        /// off; it only restores the idle colours.
+        /// Unlike the base OnExit, does not turn the outline off; it only restores the idle colours.
         /// </summary>
         public override void OnExit()
         {
             onExit.Invoke();
+
+            status = InteractableStatus.IDLE;
 
             if (showToolTip != null)
             {
@@ -133,6 +134,8 @@ namespace CyvoDex.Interactables
         public override void OnHover()
         {
             onHover.Invoke();
+
+            status = InteractableStatus.HOVER;
 
             if (showToolTip == null)
             {
