@@ -8,7 +8,6 @@ using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Rendering.Universal;
@@ -78,7 +77,6 @@ public class SettingsTests
         {
             var l = go.AddComponent<GameEventListener>();
             l.Event = SettingsManager.Instance.onSettingsLoaded;
-            l.response = new UnityEvent();
             l.response.AddListener(() => raised++);
         });
         EngineLoop.Run(0.1f);
@@ -159,8 +157,7 @@ public class SettingsTests
         World.Fresh();
         File.WriteAllText(Path.Combine(World.Data, "GameSettings.json"), JsonUtility.ToJson(new GameplaySettings { language = "es-ES" }));
         string told = null;
-        World.Make("Detector", go => go.AddComponent<LanguageChangeDetector>().onLanguageChanged = new UnityEvent<string>())
-            .GetComponent<LanguageChangeDetector>().onLanguageChanged.AddListener(code => told = code);
+        World.Make("Detector", null, typeof(LanguageChangeDetector)).GetComponent<LanguageChangeDetector>().onLanguageChanged.AddListener(code => told = code);
         var game = (GameSettings)Scene(typeof(GameSettings));
         var aim = World.Make("Aim", null, typeof(AimManager)).GetComponent<AimManager>();
         EngineLoop.Step();

@@ -27,7 +27,6 @@ public class SteamTests
             {
                 var l = go.AddComponent<GameEventListener>();
                 l.Event = e;
-                l.response = new UnityEvent();
                 l.response.AddListener(a);
                 return;
             }

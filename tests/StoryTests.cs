@@ -10,7 +10,6 @@ using CyvoDex.UI;
 using PixelCrushers.DialogueSystem;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
@@ -164,7 +163,6 @@ public class StoryTests
             {
                 var cp = new GameObject("Checkpoint").AddComponent<StoryCheckpoint>().Set("playerSpawnPoint", spawn);
                 cp.checkpointID = i;
-                cp.onCheckpointLoaded = new UnityEvent();
                 cps.Add(cp);
             }
             cps[1].onCheckpointLoaded.AddListener(() => loaded++);
@@ -172,7 +170,6 @@ public class StoryTests
             var changer = g.AddComponent<StorySceneChanger>().Set("nextChapter", StoryChapter.Chapter3).Set("nextScene", "Chapter3")
                 .Set("isChapterCompleted", true).Set("storyCheckPointSaver", saver);
             door = new GameObject("Door").AddComponent<InteractableSceneChanger>().Set("storySceneChanger", changer);
-            door.onClick = new UnityEvent();
             door.outlineColors = ScriptableObject.CreateInstance<OutlineColorScriptableObject>();
         });
         EngineLoop.Step();

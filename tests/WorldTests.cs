@@ -9,7 +9,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Audio;
-using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Xunit;
 using Random = UnityEngine.Random;
@@ -99,7 +98,7 @@ public class WorldTests
         World.Make("Listener", go =>
         {
             var l = go.AddComponent<GameEventListener>();
-            (l.Event, l.response) = (cartRat.Get<GameEvent>("onRatStunnedByCart"), new UnityEvent());
+            l.Event = cartRat.Get<GameEvent>("onRatStunnedByCart");
             l.response.AddListener(() => raised++);
         });
         Hit(cartRat, "Cart");
