@@ -68,7 +68,7 @@ public class WorldTests
             (r.health, r.scareDistance, r.patrolSpeed, r.scareSpeed, r.stunAnimation) = (20, 5, 1, 3, stun);
             r.onHitSound = r.onScareSound = r.onIdleSound = r.onDeathSound = clips;
         }).GetComponent<Rat>();
-        void Hit(Rat r, string name) => World.Make(name, go =>
+        GameObject Hit(Rat r, string name) => World.Make(name, go =>
         {
             go.tag = name == "Cart" ? "Cart" : "Untagged";
             go.transform.position = r.transform.position + Vector3.right * 0.3f;
@@ -85,6 +85,19 @@ public class WorldTests
         EngineLoop.Run(0.1f);
         Assert.Equal(AIStatus.SCARED, rat.status);
         Assert.True(Vector3.Distance(rat.destination, player.transform.position) > 3);
+
+        // Over enough hits that it survives, a rat with two hit clips plays both.
+        var hitClips = new List<AudioClip> { Clip("hit1"), Clip("hit2") };
+        (rat.onHitSound, rat.health) = (hitClips, 1000);
+        var played = new HashSet<AudioClip>();
+        for (int i = 0; i < 8; i++)
+        {
+            UnityEngine.Object.Destroy(Hit(rat, "Stone"), 0.2f);
+            EngineLoop.Run(0.6f);
+            played.Add(rat.GetComponent<AudioSource>().lastOneShot);
+        }
+        Assert.Subset(played, hitClips.ToHashSet());
+        rat.health = 20;
 
         Hit(rat, "Crowbar");
         EngineLoop.Run(0.1f);

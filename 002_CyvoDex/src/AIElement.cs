@@ -127,7 +127,7 @@ public class AIElement : MonoBehaviour
         }
 
         if (Random.Range(0, 100) <= 1)
-            audioSource.PlayOneShot(onIdleSound[Random.Range(0, onIdleSound.Count - 1)]);
+            audioSource.PlayOneShot(onIdleSound[Random.Range(0, onIdleSound.Count)]);
 
         // Clearing this lets Update start the next cycle.
         startPatrollingCoroutine = null;
@@ -192,7 +192,7 @@ public class AIElement : MonoBehaviour
         if (!isSoundPlaying && Random.Range(0, 10) > 9)
         {
             StartCoroutine(SoundCoroutine());
-            audioSource.PlayOneShot(onScareSound[Random.Range(0, onScareSound.Count - 1)]);
+            audioSource.PlayOneShot(onScareSound[Random.Range(0, onScareSound.Count)]);
         }
 
         LookForAPlaceToRunaway();
@@ -252,7 +252,7 @@ public class AIElement : MonoBehaviour
             if (!isSoundPlaying)
             {
                 StartCoroutine(SoundCoroutine());
-                audioSource.PlayOneShot(onDeathSound[Random.Range(0, onDeathSound.Count - 1)]);
+                audioSource.PlayOneShot(onDeathSound[Random.Range(0, onDeathSound.Count)]);
             }
             return;
         }
@@ -260,7 +260,7 @@ public class AIElement : MonoBehaviour
         if (damage > 20f && !isSoundPlaying)
         {
             StartCoroutine(SoundCoroutine());
-            audioSource.PlayOneShot(onHitSound[Random.Range(0, onHitSound.Count - 1)]);
+            audioSource.PlayOneShot(onHitSound[Random.Range(0, onHitSound.Count)]);
         }
 
         if (status != AIStatus.SCARED)
