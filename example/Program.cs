@@ -28,7 +28,7 @@ static class Program
         SceneManager.LoadScene("MainMenu");
         EngineLoop.Run(1);
         SceneLoader.Instance.LoadSceneAsync("Story"); // as a chapter button does; the player then skips the loading screen
-        foreach (string line in new[] { "wait 2", "Skip", "wait 3.5" }.Concat(Enumerable.Repeat(0, int.MaxValue).Select(_ => Console.ReadLine()).TakeWhile(l => l != null)))
+        foreach (string line in new[] { "wait 2", "Skip", "wait 5" }.Concat(Enumerable.Repeat(0, int.MaxValue).Select(_ => Console.ReadLine()).TakeWhile(l => l != null)))
         {
             if (EngineLoop.QuitRequested || line.Trim() == "quit") break;
             Console.WriteLine("> " + line);
@@ -38,7 +38,7 @@ static class Program
             Picker held = aim != null ? aim.GetObjectInHands() : null;
             SavegameManager save = SavegameManager.Instance;
             Console.WriteLine($"[state] scene={SceneManager.GetActiveScene().name} paused={Time.timeScale == 0}"
-                + $" money={(save != null && save.isSavegameLoaded ? save.GetStat("saved_money") : 0)} hand={(held != null ? held.name : "nothing")}");
+                + $" money={(save != null && save.isSavegameLoaded ? save.GetStat("saved_money") : 0)} hand={(held != null ? held.name + " at " + held.transform.position : "nothing")}");
         }
         return EngineLoop.Errors.Count == 0 ? 0 : 1;
     }

@@ -83,11 +83,11 @@ static class Scenes
             B(panel.AddComponent(t));
         }
 
-        // Kinematic: the physics stand-in has no contact response to rest it on a shelf.
+        // No gravity: the physics stand-in has no contact response to rest the box on a shelf.
+        Physics.gravity = Vector3.zero;
         GameObject box = Go("Box", null, new Vector3(0, 1.6f, 2), typeof(BoxCollider), typeof(Rigidbody));
         box.layer = LayerMask.NameToLayer("Picker");
         box.GetComponent<BoxCollider>().size = Vector3.one * 0.4f;
-        box.GetComponent<Rigidbody>().isKinematic = true;
         Add<Picker>(box, "childrenWithLayer", new List<GameObject> { box });
         var collectible = Add<InteractableCollectible>(Go("Coin", null, new Vector3(1, 1.6f, 1), typeof(BoxCollider)),
             "collectibleSO", So<GameCollectibleScriptableObject>("id", 1, "durosAmount", 50));
