@@ -194,7 +194,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J37: a short vibration stops after 0.2 s and runs only with vibration on; OnEnableVibration vibrates until disabled.
+    // J37: a short vibration stops after 0.2 s and runs only with vibration on; OnEnableVibration vibrates until disabled, ten seconds at most.
     [Fact]
     public void GamepadVibratesOnlyWhenOn()
     {
@@ -211,9 +211,12 @@ public class MenuTests
         Assert.Equal(0, pad.highFrequencyMotorSpeed);
         SettingsManager.Instance.configSettings.vibration = true;
         GameObject rumble = World.Make("Rumble", null, typeof(OnEnableVibration));
-        EngineLoop.Run(12);
+        EngineLoop.Run(5);
         Assert.InRange(pad.lowFrequencyMotorSpeed, 0.09f, 0.11f);
         rumble.SetActive(false);
+        Assert.Equal(0, pad.lowFrequencyMotorSpeed);
+        rumble.SetActive(true);
+        EngineLoop.Run(10.5f);
         Assert.Equal(0, pad.lowFrequencyMotorSpeed);
         World.NoErrors();
     }

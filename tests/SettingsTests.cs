@@ -65,7 +65,7 @@ public class SettingsTests
         Assert.Equal(4, QualitySettings.GetQualityLevel());
         AudioMixer mixer = AudioManager.Instance.mixer;
         mixer.GetFloat("MusicVolume", out float music); mixer.GetFloat("UIVolume", out float ui); mixer.GetFloat("EffectsVolume", out float fx);
-        Assert.Equal((Mathf.Log(0.7f) * 20, Mathf.Log(0.5f) * 20, 0f), (music, ui, fx));
+        Assert.Equal((Mathf.Log10(0.7f) * 20, Mathf.Log10(0.5f) * 20, 0f), (music, ui, fx));
 
         File.WriteAllText(Path.Combine(World.Data, "ConfigSettings.json"), JsonUtility.ToJson(new ConfigSettings { musicLevel = 0.5f, qualitySettings = 1, vsync = 0, refresh = 144, resW = 1280, resH = 720, postProcessingSettings = false }));
         File.WriteAllText(Path.Combine(World.Data, "GameSettings.json"), JsonUtility.ToJson(new GameplaySettings { language = "fr" }));
@@ -81,7 +81,7 @@ public class SettingsTests
         });
         EngineLoop.Run(0.1f);
         AudioManager.Instance.mixer.GetFloat("MusicVolume", out music);
-        Assert.Equal(Mathf.Log(0.5f) * 20, music);
+        Assert.Equal(Mathf.Log10(0.5f) * 20, music);
         Assert.Equal((1, 0, 1280, 720, 144), (QualitySettings.GetQualityLevel(), QualitySettings.vSyncCount, Screen.width, Screen.height, Application.targetFrameRate));
         Assert.False(Camera.main.GetComponent<UniversalAdditionalCameraData>().renderPostProcessing);
         Assert.Equal("fr", LocalizationSettings.SelectedLocale.Identifier.Code);
@@ -142,7 +142,7 @@ public class SettingsTests
         foreach (var (name, level) in new[] { ("MusicVolume", 0.3f), ("EffectsVolume", 0.2f), ("UIVolume", 0.1f) })
         {
             AudioManager.Instance.mixer.GetFloat(name, out float db);
-            Assert.Equal(Mathf.Log(level) * 20, db);
+            Assert.Equal(Mathf.Log10(level) * 20, db);
         }
         sound.SaveSettings();
         var saved = JsonUtility.FromJson<ConfigSettings>(File.ReadAllText(Path.Combine(World.Data, "ConfigSettings.json")));

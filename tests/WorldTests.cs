@@ -312,7 +312,7 @@ public class WorldTests
         am.mixer.GetFloat("MusicVolume", out float muted);
         am.UpdateSound(SoundEvent.UnmuteMusic);
         am.mixer.GetFloat("MusicVolume", out float unmuted);
-        Assert.Equal((Mathf.Log(0.001f) * 20, Mathf.Log(0.7f) * 20), (muted, unmuted));
+        Assert.Equal((Mathf.Log10(0.001f) * 20, Mathf.Log10(0.7f) * 20), (muted, unmuted));
         am.UpdateSound(SoundEvent.MuteSounds);
         Assert.True(AudioListener.pause);
         am.UpdateSound(SoundEvent.UnmuteSounds);

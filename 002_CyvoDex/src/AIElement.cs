@@ -188,8 +188,8 @@ public class AIElement : MonoBehaviour
         agent.speed = scareSpeed;
         StopCoroutines();
 
-        // Random.Range(0, 10) never returns above 9, so this scare sound never plays.
-        if (!isSoundPlaying && Random.Range(0, 10) > 9)
+        // Random.Range(0, 10) returns 9 one time in ten, so a scare sound plays about that often.
+        if (!isSoundPlaying && Random.Range(0, 10) >= 9)
         {
             StartCoroutine(SoundCoroutine());
             audioSource.PlayOneShot(onScareSound[Random.Range(0, onScareSound.Count)]);

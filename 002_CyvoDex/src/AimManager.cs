@@ -66,6 +66,7 @@ public class AimManager : MonoBehaviour
     public float handSpeed = 5f;
 
     private bool running = true;
+    private bool listenersInverted;
 
     private void Awake()
     {
@@ -145,10 +146,9 @@ public class AimManager : MonoBehaviour
         playerControls.Gameplay.Look.performed -= lookPerformedHandler;
         playerControls.Gameplay.Look.canceled -= lookCanceledHandler;
 
-        // The condition is the reverse of the one in RefreshListeners, but each branch
-        // unsubscribes the handlers from the actions the matching branch there bound them to. This
-        // depends on invertedControls not having changed since the last RefreshListeners.
-        if (SettingsManager.Instance.gameSettings.invertedControls)
+        // Each branch unsubscribes the handlers from the actions that the last RefreshListeners
+        // bound them to, whatever invertedControls holds now.
+        if (!listenersInverted)
         {
             playerControls.Gameplay.Throw.performed -= throwPerformedHandler;
             playerControls.Gameplay.Throw.canceled -= throwCanceledHandler;
@@ -208,6 +208,7 @@ public class AimManager : MonoBehaviour
         playerControls.Gameplay.Interact.performed += interactPerformedHandler = (ctx) => UserInteractPerformed(ctx);
         playerControls.Gameplay.Interact.canceled += interactCanceledHandler = (ctx) => UserInteractCanceled(ctx);
 
+        listenersInverted = SettingsManager.Instance.gameSettings.invertedControls;
         controlsLoaded = true;
     }
 

@@ -83,7 +83,9 @@ public class GamepadManager : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
-        // Cleared so StopVibrating does not try to stop a finished coroutine.
+        // The motors stop once the time is up, and the field is cleared so StopVibrating does not
+        // try to stop a finished coroutine.
+        if (Gamepad.current != null) Gamepad.current.SetMotorSpeeds(0, 0);
         vibrateCoroutine = null;
     }
 }

@@ -24,16 +24,25 @@ public class InformationNote : InteractableObject
         base.Awake();
 
         controller = FindObjectOfType<DialogueSystemController>();
+        
+        subtitlesManager = FindObjectOfType<SubtitlesManager>();
+        player = GameObject.FindGameObjectWithTag("Player").transform;
+
+    }
+
+    /// <summary>
+    /// Subscribed while enabled and removed in OnDisable. It hides the base OnEnable, so it clears
+    /// the cooldown as that one does.
+    /// </summary>
+    private void OnEnable()
+    {
+        cooldown = false;
 
         if (controller != null)
         {
             controller.conversationEnded += OnConversationEnd;
             controller.conversationStarted += OnConversationStart;
         }
-        
-        subtitlesManager = FindObjectOfType<SubtitlesManager>();
-        player = GameObject.FindGameObjectWithTag("Player").transform;
-
     }
 
     private void OnDisable()

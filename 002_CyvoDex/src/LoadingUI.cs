@@ -157,9 +157,8 @@ public class LoadingUI : MonoBehaviour
 
     private void GetTipsEntry()
     {
-        // The first pick starts at index 1, and later picks start at 0. Retries stop after 100
-        // tries, so a repeat tip is possible when there is only one tip.
-        int rndIndex = Random.Range(1, amountOfTips);
+        // Retries stop after 100 tries, so a repeat tip is possible when there is only one tip.
+        int rndIndex = Random.Range(0, amountOfTips);
         for (int i = 0; rndIndex == currentTip && i < 100; i++)
         {
             rndIndex = Random.Range(0, amountOfTips);

@@ -37,6 +37,7 @@ public class LockableDoorSwitchLogic : InteractableObject
     {
         onClick.RemoveListener(InteractionSwitch);
         lockacleDoorLogic.onDoorOpen.RemoveListener(OpenDoorByEvent);
+        lockacleDoorLogic.onDoorUnlocked.RemoveListener(OpenDoorByEvent);
     }
     
     private void InteractionSwitch()

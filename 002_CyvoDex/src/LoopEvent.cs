@@ -15,7 +15,9 @@ public class LoopEvent : MonoBehaviour
 
     public void StartLoop()
     {
-        // The handle is kept so StopLoop stops the most recently started loop.
+        // A loop already running is stopped first, and the handle is kept so StopLoop stops this
+        // one.
+        if (coroutine != null) StopCoroutine(coroutine);
         coroutine = WaitCoroutine();
         StartCoroutine(coroutine);
     }

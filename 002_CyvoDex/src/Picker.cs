@@ -231,7 +231,7 @@ public class Picker : MonoBehaviour
         outline.BackParameters.FillPass.SetFloat("_PublicHorizontalSpeed", 0.2f);
         outline.BackParameters.FillPass.SetFloat("_PublicVerticalSpeed", 0.2f);
         outline.BackParameters.FillPass.SetFloat("_PublicHorizontalSize", 1.5f);
-        outline.BackParameters.FillPass.SetFloat("_PublicHorizontalSize", 1.5f);
+        outline.BackParameters.FillPass.SetFloat("_PublicVerticalSize", 1.5f);
 
         SetOutlineColors(outlineColors);
 
@@ -523,7 +523,7 @@ public class Picker : MonoBehaviour
         grabbingTime = 0f;
         grabVelocityDelta = 0f;
 
-        ChangeGameObjectsLayers(onGrabbedLayerInt);
+        ChangeGameObjectsLayers(onDroppedLayerInt);
 
         onDrop.Invoke();
 
@@ -540,7 +540,7 @@ public class Picker : MonoBehaviour
 
     IEnumerator NoCollisionCoroutine()
     {
-        // For half a second after a drop the object keeps its grab layer, then returns to the
+        // For half a second after a drop the object keeps its dropped layer, then returns to the
         // "Picker" layer.
         yield return new WaitForSeconds(0.5f);
         gameObject.layer = LayerMask.NameToLayer("Picker");

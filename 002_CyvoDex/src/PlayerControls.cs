@@ -34,6 +34,11 @@ public class PlayerControls
         asset.Disable();
     }
 
+    public void Dispose()
+    {
+        Object.Destroy(asset);
+    }
+
     /// <summary>
     /// Adds a button action bound to every keyboard or mouse path given and to one gamepad path.
     /// </summary>

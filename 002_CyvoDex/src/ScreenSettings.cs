@@ -117,9 +117,6 @@ public class ScreenSettings : MonoBehaviour
         refreshRates.Add(144);
         // 1000 stands for "unlimited" in the refresh list, as ApplyRefresh shows.
         refreshRates.Add(1000);
-        // Sorting happens before the display's own rates are added, so those rates are appended
-        // unsorted after 1000.
-        refreshRates.Sort();
 
         for (int i = 0; i < resolutions.Count; i++)
         {
@@ -139,19 +136,23 @@ public class ScreenSettings : MonoBehaviour
                 }
             }
         }
+        // Sorted after the display's own rates are added, so they fall in place before 1000.
+        refreshRates.Sort();
+
+        // Read before the refresh rate is applied, since applying it sets the resolution with
+        // this flag.
+        fullscreen = SettingsManager.Instance.temporalConfigSettings.fullscreen;
 
         for (int i = 0; i < refreshRates.Count; i++)
         {
             if (SettingsManager.Instance.temporalConfigSettings.refresh == refreshRates[i])
             {
                 currentRefresh = i;
-                // Applied only on a match; when the stored rate is missing, index 0 (30) stays
-                // selected but is not shown until the next refresh change.
-                ApplyRefresh();
             }
         }
+        // When the stored rate is missing, index 0 (30) stays selected and is shown.
+        ApplyRefresh();
 
-        fullscreen = SettingsManager.Instance.temporalConfigSettings.fullscreen;
         FullScreenValueChangeCheck();
 
     }

@@ -74,7 +74,8 @@ public class SettingsManager : MonoBehaviour
     public void LoadConfigSettingsFile()
     {
         string savePath = Application.persistentDataPath + "/ConfigSettings.json";
-        if (!File.Exists(savePath))
+        // An empty file, as a crash while saving leaves it, is written anew like a missing one.
+        if (!File.Exists(savePath) || new FileInfo(savePath).Length == 0)
         {
             Debug.Log("Create file at Path: " + savePath);
             configSettings = new ConfigSettings();
@@ -107,7 +108,7 @@ public class SettingsManager : MonoBehaviour
     public void LoadGameSettingsFile()
     {
         string savePath = Application.persistentDataPath + "/GameSettings.json";
-        if (!File.Exists(savePath))
+        if (!File.Exists(savePath) || new FileInfo(savePath).Length == 0)
         {
             
             Debug.Log("Create file at Path: " + savePath);
@@ -149,10 +150,11 @@ public class SettingsManager : MonoBehaviour
     }
     public void LoadGameSettings()
     {
-        // A missing or empty language keeps whatever locale localization selected at startup.
+        // A missing, empty or unknown language keeps whatever locale localization selected at
+        // startup.
         if(!string.IsNullOrEmpty(gameSettings.language))
         {
-            LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.GetLocale(gameSettings.language);
+            LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.GetLocale(gameSettings.language) ?? LocalizationSettings.SelectedLocale;
         }
     }
 

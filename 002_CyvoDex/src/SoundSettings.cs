@@ -35,9 +35,9 @@ public class SoundSettings : MonoBehaviour
     }
     void OnDestroy()
     {
-        musicSlider.onValueChanged.RemoveListener(delegate { MusicVolumeChange(); });
-        soundEffectsSlider.onValueChanged.RemoveListener(delegate { SoundsVolumeChange(); });
-        soundEffectsSlider.onValueChanged.RemoveListener(delegate { SoundsVolumeChange(); });
+        musicSlider.onValueChanged.RemoveAllListeners();
+        soundEffectsSlider.onValueChanged.RemoveAllListeners();
+        uiSlider.onValueChanged.RemoveAllListeners();
     }
     public void InitSoundValues()
     {

@@ -24,6 +24,10 @@ public class SpeedUpText : MonoBehaviour
     {
         playerControls.UI.Disable();
     }
+    private void OnDestroy()
+    {
+        playerControls.Dispose();
+    }
 
     void Skip()
     {

@@ -21,7 +21,7 @@ public class WeatherManager : MonoBehaviour
         }
         rain.gameObject.SetActive(currentWeather == WeatherType.Rain);
         snow.gameObject.SetActive(currentWeather == WeatherType.Snow);
-        confetti.gameObject.SetActive(currentWeather == WeatherType.Confetti);
-        stars.gameObject.SetActive(currentWeather == WeatherType.Stars);
+        if (confetti != null) confetti.gameObject.SetActive(currentWeather == WeatherType.Confetti);
+        if (stars != null) stars.gameObject.SetActive(currentWeather == WeatherType.Stars);
     }
 }

@@ -219,5 +219,6 @@ namespace UnityEngine.InputSystem
 
         public void Enable() { foreach (InputActionMap m in maps) m.Enable(); }
         public void Disable() { foreach (InputActionMap m in maps) m.Disable(); }
+        void OnDestroy() => Disable();
     }
 }

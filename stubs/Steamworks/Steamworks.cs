@@ -29,6 +29,7 @@ namespace Steamworks
     public struct LeaderboardScoresDownloaded_t { public SteamLeaderboard_t m_hSteamLeaderboard; public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries; public int m_cEntryCount; }
     public struct AvatarImageLoaded_t { public CSteamID m_steamID; public int m_iImage; }
     public struct GameOverlayActivated_t { public byte m_bActive; }
+    public struct UserStatsReceived_t { }
     public enum ELeaderboardDataRequest { k_ELeaderboardDataRequestGlobal, k_ELeaderboardDataRequestGlobalAroundUser, k_ELeaderboardDataRequestFriends }
     public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodNone, k_ELeaderboardUploadScoreMethodKeepBest, k_ELeaderboardUploadScoreMethodForceUpdate }
 
@@ -78,7 +79,7 @@ namespace Steamworks
         internal static readonly List<int> images = new List<int>();
         internal static ulong localId;
         internal static string language;
-        internal static bool running, initialized;
+        internal static bool running, initialized, statsReceived;
         static ulong nextCall, nextDownload;
 
         internal static readonly List<object> callbacks = new List<object>();
@@ -91,7 +92,7 @@ namespace Steamworks
         // The game's session ends: what it registered goes, stats it did not store are lost.
         internal static void EndSession()
         {
-            initialized = false;
+            initialized = statsReceived = false;
             callbacks.Clear(); waiting.Clear(); downloads.Clear(); queue.Clear();
             foreach (User u in users.Values) u.pending.Clear();
         }
@@ -195,9 +196,16 @@ namespace Steamworks
 
     public static class SteamUserStats
     {
-        public static bool RequestCurrentStats() { _ = SteamClient.Me; return true; }
-        public static bool GetStat(string pchName, out int pData) { pData = (int)SteamClient.Me.Read("s:" + pchName); return true; }
-        public static bool GetStat(string pchName, out float pData) { pData = (float)SteamClient.Me.Read("s:" + pchName); return true; }
+        // The user's stats arrive at the next RunCallbacks, with UserStatsReceived_t; until then GetStat fails.
+        public static bool RequestCurrentStats()
+        {
+            _ = SteamClient.Me;
+            SteamClient.queue.Enqueue(() => SteamClient.statsReceived = true);
+            Callback<UserStatsReceived_t>.Post(new UserStatsReceived_t());
+            return true;
+        }
+        public static bool GetStat(string pchName, out int pData) { pData = SteamClient.statsReceived ? (int)SteamClient.Me.Read("s:" + pchName) : 0; return SteamClient.statsReceived; }
+        public static bool GetStat(string pchName, out float pData) { pData = SteamClient.statsReceived ? (float)SteamClient.Me.Read("s:" + pchName) : 0; return SteamClient.statsReceived; }
         public static bool SetStat(string pchName, int nData) { SteamClient.Me.pending["s:" + pchName] = nData; return true; }
         public static bool SetStat(string pchName, float fData) { SteamClient.Me.pending["s:" + pchName] = fData; return true; }
         public static bool SetAchievement(string pchName) { SteamClient.Me.pending["a:" + pchName] = 1; return true; }

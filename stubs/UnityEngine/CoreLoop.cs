@@ -245,7 +245,11 @@ namespace UnityEngine
                 DestroyComponent(c, c.gameObject.activeInHierarchy);
                 c.gameObject.components.Remove(c);
             }
-            else obj.destroyed = true;
+            else
+            {
+                if (obj is ScriptableObject) Call(obj, "OnDestroy", null);
+                obj.destroyed = true;
+            }
         }
 
         static void DestroyComponent(Component c, bool active)

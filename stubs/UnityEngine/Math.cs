@@ -186,6 +186,7 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Sqrt(float v) => MathF.Sqrt(v);
         public static float Log(float v) => MathF.Log(v);
+        public static float Log10(float v) => MathF.Log10(v);
         public static float Round(float v) => MathF.Round(v, MidpointRounding.ToEven);
         public static float Repeat(float t, float len) => Clamp(t - MathF.Floor(t / len) * len, 0, len);
     }

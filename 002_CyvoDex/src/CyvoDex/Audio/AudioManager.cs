@@ -300,6 +300,7 @@ namespace CyvoDex.Audio
         private void StopSounds()
         {
             uiAudio.Stop();
+            soundsAudio.Stop();
         }
 
         /// <summary>
@@ -375,9 +376,7 @@ namespace CyvoDex.Audio
         {
             if (!musicAudio.isPlaying || !currentSong.ToString().Equals(type.ToString()))
             {
-                // Stops the music at once, so the two-second fade in PlayNextSong starts from
-                // silence.
-                StopMusic();
+                // The song playing fades out in PlayNextSong before the new one starts.
                 StartCoroutine(PlayNextSong(type, true));
             }
         }
@@ -406,13 +405,13 @@ namespace CyvoDex.Audio
         }
 
         /// <summary>
-        /// Mixer volume is in decibels: 20·ln(level). A muted level of 0.001 gives about -138 dB,
-        /// while a level of 1 gives 0 dB.
+        /// Mixer volume is in decibels: 20·log10(level). A muted level of 0.001 gives -60 dB, while
+        /// a level of 1 gives 0 dB.
         /// </summary>
         private void MuteMusic(bool mute = true)
         {
             musicMuted = mute;
-            scriptableObject.musicGroup.audioMixer.SetFloat("MusicVolume", Mathf.Log(mute ? 0.001f : SettingsManager.Instance.configSettings.musicLevel) * 20);
+            scriptableObject.musicGroup.audioMixer.SetFloat("MusicVolume", Mathf.Log10(mute ? 0.001f : SettingsManager.Instance.configSettings.musicLevel) * 20);
         }
 
         /// <summary>
@@ -430,13 +429,13 @@ namespace CyvoDex.Audio
         }
 
         /// <summary>
-        /// ln(0) is negative infinity, so a slider must never pass exactly 0.
+        /// log10(0) is negative infinity, so a slider must never pass exactly 0.
         /// </summary>
         public void SetMusicVolume(float vol)
         {
             if (musicAudio != null)
             {
-                scriptableObject.musicGroup.audioMixer.SetFloat("MusicVolume", Mathf.Log(vol) * 20);
+                scriptableObject.musicGroup.audioMixer.SetFloat("MusicVolume", Mathf.Log10(vol) * 20);
             }
         }
 
@@ -444,7 +443,7 @@ namespace CyvoDex.Audio
         {
             if (uiAudio != null)
             {
-                scriptableObject.uiGroup.audioMixer.SetFloat("UIVolume", Mathf.Log(vol) * 20);
+                scriptableObject.uiGroup.audioMixer.SetFloat("UIVolume", Mathf.Log10(vol) * 20);
             }
         }
 
@@ -452,7 +451,7 @@ namespace CyvoDex.Audio
         {
             if (soundsAudio != null)
             {
-                scriptableObject.soundsGroup.audioMixer.SetFloat("EffectsVolume", Mathf.Log(vol) * 20);
+                scriptableObject.soundsGroup.audioMixer.SetFloat("EffectsVolume", Mathf.Log10(vol) * 20);
             }
         }
 

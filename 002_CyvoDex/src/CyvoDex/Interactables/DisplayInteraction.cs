@@ -84,6 +84,10 @@ namespace CyvoDex.Interactables {
             playerControls.UI.Disable();
         }
 
+        private void OnDestroy() {
+            playerControls.Dispose();
+        }
+
         /// <summary>
         /// Re-applied every frame while seated on PC, because other systems may lock the cursor
         /// again.

@@ -36,7 +36,7 @@ namespace CyvoDex.Interactables
                 
                 if (disableOutlineOnClick)
                 {
-                    DestroyOutlines();
+                    if (timeToRepeat != 0) DeactivateOutlines(); else DestroyOutlines();
                 }
 
                 if (timeToRepeat != 0)
@@ -79,6 +79,7 @@ namespace CyvoDex.Interactables
                         break;
                 }
 
+                yield return new WaitForSeconds(timeAnimation / 2);
                 buttonCollider.enabled = true;
             }
 

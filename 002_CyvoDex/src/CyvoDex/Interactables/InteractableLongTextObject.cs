@@ -35,6 +35,7 @@ namespace CyvoDex.Interactables
         private void OnDestroy()
         {
             onClick.RemoveListener(SetActiveText);
+            playerControls.Dispose();
         }
 
         private void SetActiveText()

@@ -219,9 +219,11 @@ namespace CyvoDex.Interactables
 
                 canvasManager.HideInteract();
 
+                // A repeatable interactable only hides its outline, so hovering shows it again
+                // once the cooldown is over.
                 if (disableOutlineOnClick)
                 {
-                    DestroyOutlines();
+                    if (timeToRepeat != 0) DeactivateOutlines(); else DestroyOutlines();
                 }
 
                 if (timeToRepeat != 0)

@@ -21,7 +21,7 @@ namespace CyvoDex.Interactables
 
                 if (disableOutlineOnClick)
                 {
-                    outline.enabled = false;
+                    DeactivateOutlines();
                 }
 
                 if (timeToRepeat != 0)

@@ -152,10 +152,10 @@ namespace CyvoDex.Player
                 }
             }
 
-            // A jump needs clear headroom above the player, checked by a raycast on the layer mask
+            // A jump needs clear headroom above the player, checked by a raycast against the layer
             // LAYER_CLOTH_ID.
             if (!onConversation && userJump && !isJumping && isGrounded 
-                && !Physics.Raycast(transform.position, transform.TransformDirection(Vector3.up), out hitCrouch, playerHeight - playerCroachHeight + 0.75f, LAYER_CLOTH_ID))
+                && !Physics.Raycast(transform.position, transform.TransformDirection(Vector3.up), out hitCrouch, playerHeight - playerCroachHeight + 0.75f, 1 << LAYER_CLOTH_ID))
             {
                 // From v = sqrt(2gh): with jumpHeight 1, gravity -9.81 and no drag this gives
                 // about 4.43 upward.
@@ -185,7 +185,7 @@ namespace CyvoDex.Player
             {
                 controller.height = playerCroachHeight;
             }
-            else if (!Physics.Raycast(transform.position, transform.TransformDirection(Vector3.up), out hitCrouch, playerHeight - playerCroachHeight + 0.25f, LAYER_CLOTH_ID))
+            else if (!Physics.Raycast(transform.position, transform.TransformDirection(Vector3.up), out hitCrouch, playerHeight - playerCroachHeight + 0.25f, 1 << LAYER_CLOTH_ID))
             {
                 controller.height = playerHeight;
             }

@@ -18,6 +18,7 @@ namespace CyvoDex.Steam
 	public class SteamScript : MonoBehaviour
 	{
 		protected Callback<GameOverlayActivated_t> m_GameOverlayActivated;
+		protected Callback<UserStatsReceived_t> m_UserStatsReceived;
 		public static SteamScript Instance;
 		public string steamUserName;
 		public Texture2D steamProfilePicture = null;
@@ -95,14 +96,14 @@ namespace CyvoDex.Steam
 
 				Debug.Log("Steam name " + steamUserName);
 				m_GameOverlayActivated = Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
+				m_UserStatsReceived = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
 
-				// Stat reads and leaderboard lookups only happen once the stats request is
-				// accepted. The leaderboard handles fill in later through the find callbacks.
+				// Leaderboard lookups only happen once the stats request is accepted. The stats
+				// are read when they arrive, and the leaderboard handles fill in later through the
+				// find callbacks.
 				requestedStats = SteamUserStats.RequestCurrentStats();
 				if (requestedStats)
 				{
-					SteamUserStats.GetStat("notes_accomplished_stats", out notesAccomplishedStats);
-					SteamUserStats.GetStat("objects_in_basket", out objectsInBasket);
 					hSteamAPICall = SteamUserStats.FindLeaderboard("arcade_records_easy");
 					m_findResultEasy.Set(hSteamAPICall, OnLeaderboardEasyFindResult);
 					hSteamAPICall = SteamUserStats.FindLeaderboard("arcade_records_medium");
@@ -111,9 +112,6 @@ namespace CyvoDex.Steam
 					m_findResultHard.Set(hSteamAPICall, OnLeaderboardHardFindResult);
 					hSteamAPICall = SteamUserStats.FindLeaderboard("total_duros_earned");
 					m_findResultTotalDuros.Set(hSteamAPICall, OnLeaderboardTotalDurosFindResult);
-					// Raised right after the lookups are queued, before their handles exist; a
-					// request made straight away may use empty handles.
-					onLeaderboardsLoaded.Raise();
 				}
 				SavegameManager.Instance.ReadSaveFile();
 			}
@@ -134,9 +132,19 @@ namespace CyvoDex.Steam
 		{
 			arcadeHardLeaderboard = pCallback.m_hSteamLeaderboard;
 		}
+		/// <summary>
+		/// The last of the four lookups queued, so once its handle is in the others are too and
+		/// onLeaderboardsLoaded is raised.
+		/// </summary>
 		private static void OnLeaderboardTotalDurosFindResult(LeaderboardFindResult_t pCallback, bool failure)
 		{
 			totalDurosLeaderboard = pCallback.m_hSteamLeaderboard;
+			Instance.onLeaderboardsLoaded.Raise();
+		}
+		private void OnUserStatsReceived(UserStatsReceived_t pCallback)
+		{
+			SteamUserStats.GetStat("notes_accomplished_stats", out notesAccomplishedStats);
+			SteamUserStats.GetStat("objects_in_basket", out objectsInBasket);
 		}
 		public void ResetSteamAchievements()
 		{
@@ -202,10 +210,12 @@ namespace CyvoDex.Steam
 					row.value = leaderboardEntry.m_nScore;
 					GetLargeAvatar(leaderboardEntry.m_steamIDUser);
 					// Waits across frames for OnAvatarImageLoaded or GetLargeAvatar to store this
-					// user's avatar. If it never arrives, this loop never ends.
+					// user's avatar, asking Steam again each frame, so a load callback that never
+					// arrives does not keep the loop waiting.
 					while (!avatarImages.ContainsKey(leaderboardEntry.m_steamIDUser))
 					{
 						await Task.Yield();
+						GetLargeAvatar(leaderboardEntry.m_steamIDUser);
 					}
 					row.avatar = avatarImages.GetValueOrDefault(leaderboardEntry.m_steamIDUser);
 					newTopData.Add(row);
@@ -279,8 +289,10 @@ namespace CyvoDex.Steam
 					break;
 			}
 			// Around-user mode takes offsets relative to the player. Page 0 asks for -2 to +2,
-			// five rows centred on the player; page 1 asks for 3 to 7.
-			hSteamAPICall = SteamUserStats.DownloadLeaderboardEntries(leaderboard, eLeaderboardDataRequest, (currentPage * 5) - 2, (currentPage * 5) + 2);
+			// five rows centred on the player; page 1 asks for 3 to 7. Global ranks start at 1,
+			// so there page 0 asks for 1 to 5.
+			int rankOffset = eLeaderboardDataRequest == ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal ? 3 : 0;
+			hSteamAPICall = SteamUserStats.DownloadLeaderboardEntries(leaderboard, eLeaderboardDataRequest, (currentPage * 5) - 2 + rankOffset, (currentPage * 5) + 2 + rankOffset);
 			m_downloadResult.Set(hSteamAPICall, OnLeaderBoardRequested);
 		}
 
@@ -289,7 +301,11 @@ namespace CyvoDex.Steam
 			if (!failure)
 			{
 				// Replaced as a new list, so a caller still holding the old list keeps the old
-				// rows.
+				// rows; their avatar textures are destroyed.
+				foreach (SteamUserData oldRow in leaderboardsData)
+				{
+					Destroy(oldRow.avatar);
+				}
 				leaderboardsData = new List<SteamUserData>();
 				for (int i = 0; i < pCallback.m_cEntryCount; i++)
 				{

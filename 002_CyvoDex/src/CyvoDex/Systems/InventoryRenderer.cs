@@ -40,6 +40,15 @@ namespace CyvoDex.Systems
                 Destroy(child.gameObject);
             }
 
+            // A render still running from an earlier opening is stopped and its model removed, so
+            // it adds no entries and no model to these previews.
+            StopAllCoroutines();
+            foreach (InventoryElement element in renderCamera.GetComponentsInChildren<InventoryElement>())
+            {
+                element.transform.localScale = Vector3.zero;
+                Destroy(element.gameObject);
+            }
+
             // Starts the coroutine before the details are set; the first item's text shows at
             // once, while the previews fill in over the following frames.
             StartCoroutine(RenderCoroutine(currentInventory));
@@ -66,6 +75,7 @@ namespace CyvoDex.Systems
                 RenderTexture selectedRender = renderCamera.RenderElement();
 
                 newElement.RenderElement(element, selectedRender, this);
+                Destroy(selectedRender);
 
                 if (first)
                 {

@@ -26,6 +26,13 @@ namespace CyvoDex.Systems
         private void OnDestroy()
         {
             button.onClick.RemoveListener(() => OnClick());
+
+            // The preview texture and material made in RenderElement belong to this entry.
+            if (inventoryItem != null)
+            {
+                Destroy(image.texture);
+                Destroy(image.material);
+            }
         }
 
         public void RenderElement(InventoryItemScriptableObject element, RenderTexture texture, InventoryRenderer iR)

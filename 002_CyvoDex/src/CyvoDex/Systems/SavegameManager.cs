@@ -276,7 +276,7 @@ namespace CyvoDex.Systems
         }
 
         /// <summary>
-        /// Insert needs index ≤ Count; a chapter more than one past the recorded list throws.
+        /// Insert needs index ≤ Count, so the chapters missing before it are recorded as 0 first.
         /// </summary>
         public void SetDurosEarned(StoryChapter storyChapter, int durosEarned)
         {
@@ -287,6 +287,10 @@ namespace CyvoDex.Systems
             }
             else
             {
+                while (this.runtimeSavegame.storyProgress.durosEarned.Count < index)
+                {
+                    this.runtimeSavegame.storyProgress.durosEarned.Add(0);
+                }
                 this.runtimeSavegame.storyProgress.durosEarned.Insert(index, durosEarned);
             }
         }

@@ -77,11 +77,11 @@ namespace CyvoDex.Systems
 
         public void SaveCheckpointAndChapter(StoryChapter storyChapter, string sceneName, int checkpoint, bool isCurrentChapterCompleted)
         {
-            // Dialogue variables are reset on every save, including plain checkpoint saves.
-            DialogueManager.ResetDatabase();
-
+            // Dialogue variables are reset only when the chapter is completed, so the next one
+            // starts from the database defaults, as a chapter chosen in the menu does.
             if (isCurrentChapterCompleted)
             {
+                DialogueManager.ResetDatabase();
                 SavegameManager.Instance.SetThisChapterCompleted(currentStoryChapterInfo.storyChapter);
             }
 

@@ -7,7 +7,8 @@ namespace CyvoDex.Utils
 
 		private void OnEnable()
 		{
-			// Same power on both motors. Vibration lasts for as long as this object stays enabled.
+			// Same power on both motors. Vibration lasts while this object stays enabled, ten seconds
+			// at most.
 			GamepadManager.Instance.KeepVibrating(vibratePower, vibratePower);
 		}
 
