@@ -216,6 +216,13 @@ public class PlayerTests
         EngineLoop.Run(2);
         Interact(0.2f);
         Assert.Equal(2, clicks);
+        button.Set("timeToRepeat", 0f);
+        EngineLoop.Run(1.5f);
+        Interact(0.1f);
+        EngineLoop.Run(0.6f);
+        Interact(0.1f);
+        EngineLoop.Run(1.5f);
+        Assert.Equal(0f, button.transform.position.x, 3);
 
         colors.interactableGuidedColor = Color.white;
         Outlinable guided = World.Make("Guided", go => go.AddComponent<InteractableGuidedObject>().outlineColors = colors).GetComponent<Outlinable>();

@@ -31,6 +31,7 @@ public class SavegameTests
         item.id = 3;
         save.CollectCollectible(coin);
         save.SaveItemInInventory(item);
+        save.SetDurosEarned(StoryChapter.Chapter3, 40);
         save.SaveProgress(SaveMode.EVERYTHING);
 
         string file = Path.Combine(World.Data, "savegame.dat");
@@ -44,6 +45,7 @@ public class SavegameTests
         Assert.Equal(300, save.GetStat("total_money_earned"));
         Assert.True(save.IsThisCollectibleCollected(coin));
         Assert.Equal(new[] { 3 }, save.GetStoryProgress().inventory);
+        Assert.Equal((0, 40), (save.GetDurosEarned(StoryChapter.Chapter1), save.GetDurosEarned(StoryChapter.Chapter3)));
         World.NoErrors();
     }
 

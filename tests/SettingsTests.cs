@@ -161,6 +161,7 @@ public class SettingsTests
         var game = (GameSettings)Scene(typeof(GameSettings));
         var aim = World.Make("Aim", null, typeof(AimManager)).GetComponent<AimManager>();
         EngineLoop.Step();
+        aim.OnSavegameLoaded();
         SettingsManager sm = SettingsManager.Instance;
         game.NextLang();
         Assert.Equal(("en", "en"), (LocalizationSettings.SelectedLocale.Identifier.Code, told));

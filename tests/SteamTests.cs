@@ -116,10 +116,12 @@ public class SteamTests
         World.Fresh(true);
         string[] boards = { "arcade_records_easy", "arcade_records_medium", "arcade_records_hard", Duros };
         for (int i = 0; i < 4; i++) SteamClientHost.SetLeaderboardScore(boards[i], Me, 10 + i);
+        SteamClientHost.SetStat(Me, "objects_in_basket", 7);
         SavegameTests.Managers();
-        EngineLoop.Step();
-        EngineLoop.Step();
         SteamScript steam = SteamScript.Instance;
+        Wire(steam.onLeaderboardsLoaded, () => steam.GetLeaderboard(ArcadeLeaderboards.DUROS, ArcadeLeaderboardsVisibilty.FRIENDS, 0));
+        for (int i = 0; i < 3; i++) EngineLoop.Step();
+        Assert.Equal((13, 7), (steam.leaderboardsData.Single().value, steam.objectsInBasket));
         Assert.Equal("Tester", steam.steamUserName);
         Assert.Equal(Me, steam.steamID);
         Assert.Equal(64, steam.steamProfilePicture.width);
@@ -181,6 +183,9 @@ public class SteamTests
         stats.ShowFriends();
         EngineLoop.Run(0.5f);
         Assert.Equal(new[] { "U1", "U2", "Tester" }, Rows().Select(l => l.userName.text));
+        SteamScript.Instance.GetLeaderboard(ArcadeLeaderboards.DUROS, ArcadeLeaderboardsVisibilty.GLOBAL, 0);
+        EngineLoop.Step();
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, SteamScript.Instance.leaderboardsData.Select(d => d.rank));
         World.NoErrors();
     }
 

@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
+using UnityEngine.Localization.Tables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -72,6 +73,11 @@ public class StoryTests
         EngineLoop.Run(1.5f);
         Assert.False(ui.textAnimator.GetBool("Show"));
         Assert.False(ui.Get<GameObject[]>("images")[0].activeSelf);
+        StringTableHost.Set("OneTip", "key,en\ntip_1,x");
+        ui.Set("tableReference", (TableReference)"OneTip");
+        ui.GetKeys();
+        ui.GetKeys();
+        Assert.Equal(tips[0], ui.tipsText.text);
         World.NoErrors();
     }
 
@@ -171,13 +177,18 @@ public class StoryTests
                 .Set("isChapterCompleted", true).Set("storyCheckPointSaver", saver);
             door = new GameObject("Door").AddComponent<InteractableSceneChanger>().Set("storySceneChanger", changer);
             door.outlineColors = ScriptableObject.CreateInstance<OutlineColorScriptableObject>();
+            new GameObject("Dialogue").AddComponent<DialogueSystemController>();
         });
+        DialogueManager.AddConversation("Talk", ("Jes", "Hi"));
+        DialogueManager.StartConversation("Talk");
         EngineLoop.Step();
         Assert.Equal(new Vector3(4, 0, 2), player.transform.position);
         Assert.Equal(1, loaded);
         cps[0].EnableCheckpoint();
         Assert.Equal(("Level", 0), (save.GetStoryProgress().lastScenePlayed, save.GetStoryProgress().checkpoint));
+        Assert.True(DialogueManager.WasDisplayed("Talk", 0));
         door.OnClick();
+        Assert.False(DialogueManager.WasDisplayed("Talk", 0));
         StoryProgress progress = save.GetStoryProgress();
         Assert.Equal((StoryChapter.Chapter3, "Chapter3", 0), (progress.currentChapter, progress.lastScenePlayed, progress.checkpoint));
         Assert.True(save.IsThisChapterCompleted(StoryChapter.Chapter2));

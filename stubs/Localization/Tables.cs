@@ -57,6 +57,8 @@ namespace UnityEngine.Localization.Tables
             return direct;
         }
 
+        internal static void Set(string table, string csv) => cache[table] = ParseCsv(csv);
+
         static List<string[]> Rows(string table)
         {
             if (string.IsNullOrEmpty(table)) return null;
@@ -122,5 +124,11 @@ namespace UnityEngine.Localization.Tables
             if (cell.Length > 0 || row.Count > 0) { row.Add(cell.ToString()); rows.Add(row.ToArray()); }
             return rows;
         }
+    }
+
+    // Host call: a table given as CSV text, in place of its file.
+    public static class StringTableHost
+    {
+        public static void Set(string table, string csv) => StringTableData.Set(table, csv);
     }
 }

@@ -316,6 +316,7 @@ namespace Steamworks
             u.friend = friend;
         }
 
+        public static void SetStat(ulong user, string name, int value) => SteamClient.users[user].stats["s:" + name] = value;
         public static void AddLeaderboard(string name) => SteamClient.BoardNamed(name, true);
         public static void SetLeaderboardScore(string board, ulong user, int score) => SteamClient.BoardNamed(board, true)[user] = score;
         public static int? GetLeaderboardScore(string board, ulong user) => SteamClient.BoardNamed(board, false)?.TryGetValue(user, out int s) == true ? s : null;
