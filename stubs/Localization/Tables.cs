@@ -51,8 +51,8 @@ namespace UnityEngine.Localization.Tables
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
                 for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
                 {
-                    string p = Path.Combine(d.FullName, "002_CyvoDex", "Localization");
-                    if (Directory.Exists(p)) return p;
+                    string p = Path.Combine(d.FullName, "Localization");
+                    if (Directory.Exists(p) && Directory.GetFiles(p, "*.csv").Length > 0) return p;
                 }
             return direct;
         }
