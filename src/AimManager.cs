@@ -238,8 +238,8 @@ public class AimManager : MonoBehaviour
         // With nothing held the weight is 0, so this divides to +Infinity and the clamp gives 1. A
         // weight of 3 gives 0.5, and 5 or more gives the 0.3 floor, so heavier objects slow the
         // look.
-        float weightRotationFactor = 1.5f / GetWeightInHands();
-        weightRotationFactor = Mathf.Clamp(weightRotationFactor, 0.3f, 1f);
+        float weightRotationFactor = GameConstants.weightInHandsThresholdRotation / GetWeightInHands();
+        weightRotationFactor = Mathf.Clamp(weightRotationFactor, GameConstants.minimumHandsRotationPercentage, 1f);
 
         if (playerDeviceManager.currentDevice == PlayerDevices.KEYBOARD)
         {

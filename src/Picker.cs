@@ -305,7 +305,7 @@ public class Picker : MonoBehaviour
     protected IEnumerator ShowToolTipCoroutine()
     {
         // The hint appears only after the hand stays over the object for half a second.
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(GameConstants.timeToShowTooltip);
 
         var grab = LocalizationSettings.StringDatabase
         .GetLocalizedString("UI", "ui_grab_interactable");

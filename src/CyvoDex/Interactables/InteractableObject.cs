@@ -246,7 +246,7 @@ namespace CyvoDex.Interactables
         /// </summary>
         protected IEnumerator ShowToolTipCoroutine()
         {
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(GameConstants.timeToShowTooltip);
             string text;
 
             if (!onHoverText.IsEmpty)

@@ -192,8 +192,8 @@ namespace CyvoDex.Player
 
             // A heavier weight in the hands means slower movement, clamped to 0.7 to 1; any weight
             // of 3 or less gives full speed.
-            float reduceVelocityWithGunWeight = 3 / aimManager.GetWeightInHands();
-            reduceVelocityWithGunWeight = Mathf.Clamp(reduceVelocityWithGunWeight, 0.7f, 1);
+            float reduceVelocityWithGunWeight = GameConstants.weightInHandsThresholdMovement / aimManager.GetWeightInHands();
+            reduceVelocityWithGunWeight = Mathf.Clamp(reduceVelocityWithGunWeight, GameConstants.minimumHandsMovementPercentage, 1);
 
 
             Vector3 move = transform.right * movement.x + transform.forward * movement.y;
