@@ -550,8 +550,7 @@ public class AimManager : MonoBehaviour
     {
         if (objectPicked != null && isHolding)
         {
-            float objectMass = objectPicked.GetComponent<Rigidbody>().mass;
-            return objectMass;
+            return objectPicked.GetComponent<Rigidbody>().mass;
         }
         return 0;
     }

@@ -79,7 +79,7 @@ public class Picker : MonoBehaviour
     protected void Awake()
     {
         gameCanvas = FindObjectOfType<CanvasManager>();
-        player = FindObjectOfType<AimManager>(); ;
+        player = FindObjectOfType<AimManager>();
         aimManager = FindObjectOfType<AimManager>();
 
         // NameToLayer returns -1 for names missing from the project's layer settings, so these
@@ -373,10 +373,10 @@ public class Picker : MonoBehaviour
         // Impulse over the step gives force. Example: 1 N·s in 0.02 s is 50 N, above the default
         // droppingForce of 30.
         float impactForce = other.impulse.magnitude / Time.fixedDeltaTime;
-        bool statusMass = rb.mass > 1f ? true : false;
-        bool statusForce = impactForce > droppingForce ? true : false;
-        bool statusTime = grabbingTime > 1f ? true : false;
-        bool statusDist = Vector3.Distance(transform.position, player.hand.transform.position) > 2.5f ? true : false;
+        bool statusMass = rb.mass > 1f;
+        bool statusForce = impactForce > droppingForce;
+        bool statusTime = grabbingTime > 1f;
+        bool statusDist = Vector3.Distance(transform.position, player.hand.transform.position) > 2.5f;
 
         // Impact sounds play only for loose objects. The 0.25 s gate stops repeated stay contacts
         // from stacking sounds.

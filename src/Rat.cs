@@ -48,7 +48,7 @@ public class Rat : AIElement
                 AchievementsManager.Instance.UnlockAchievement("achievement21");
             }
 
-            if (killedBy.tag.ToString().Equals("Cart"))
+            if (killedBy.tag.Equals("Cart"))
             {
                 onRatStunnedByCart.Raise();
                 GamepadManager.Instance.ShortVibration();

@@ -38,12 +38,10 @@ public class StreetSounds : MonoBehaviour
         // DayStatus values below DUSK count as day.
         if (dayTime.dayStatus < DayStatus.DUSK) // Day
         {
-            var newRandomIndex = Random.Range(0, dayBird.Length);
-            return dayBird[newRandomIndex];
+            return dayBird[Random.Range(0, dayBird.Length)];
         }
 
         // Night
-        var newRandomIndex2 = Random.Range(0, nightBird.Length);
-        return nightBird[newRandomIndex2];
+        return nightBird[Random.Range(0, nightBird.Length)];
     }
 }

@@ -121,7 +121,7 @@ public class SunLight : MonoBehaviour
     {
         // Fixed rate that reaches the target in the given time. Example: from 0 to 1 over 10
         // seconds gives 0.1 per second. A target at or below the current progress skips the loop.
-        float transitionFactor = (float)(transitionEndValue - dayTransitionDelta) / transitionEndTime;
+        float transitionFactor = (transitionEndValue - dayTransitionDelta) / transitionEndTime;
 
         while (dayTransitionDelta < transitionEndValue)
         {

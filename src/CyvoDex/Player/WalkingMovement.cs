@@ -205,10 +205,8 @@ namespace CyvoDex.Player
                 Walk();
             }
 
-            float tempSpeed = speed;
-
             //ACTUAL MOVING CHARACTER
-            controller.Move((move * tempSpeed) * Time.deltaTime*reduceVelocityWithGunWeight*waterDragForce);
+            controller.Move((move * speed) * Time.deltaTime*reduceVelocityWithGunWeight*waterDragForce);
 
             //GRAVITY
             currentFallingVelocity.y += gravity * Time.deltaTime;
