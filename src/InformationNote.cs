@@ -78,7 +78,7 @@ public class InformationNote : InteractableObject
 
         yield return new WaitForEndOfFrame();
 
-        TranslateCoroutine(false);
+        Translate(false);
     }
 
     private void OnDestroy()
@@ -89,7 +89,7 @@ public class InformationNote : InteractableObject
     private void ChangedLocale(Locale obj)
     {
         // The cached text is refreshed and shown again only if the note is on screen now.
-        TranslateCoroutine(isReading);
+        Translate(isReading);
     }
 
     public override void OnHover()
@@ -119,7 +119,7 @@ public class InformationNote : InteractableObject
         subtitlesManager.HideDefinition();
     }
 
-    protected void TranslateCoroutine(bool show = false)
+    protected void Translate(bool show = false)
     {
         // OnHover shows this cached text, so it must be refreshed whenever the locale changes.
         definition = onHoverText.GetLocalizedString();

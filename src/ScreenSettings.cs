@@ -375,7 +375,7 @@ public class ScreenSettings : MonoBehaviour
     /// </summary>
     public void NavigationOnHideRefresh()
     {
-        Navigation navigation = new Navigation
+        Navigation incrResolutionNavigation = new Navigation
         {
             mode = Navigation.Mode.Explicit,
             selectOnUp = incrResolutionButton.navigation.selectOnUp,
@@ -383,9 +383,9 @@ public class ScreenSettings : MonoBehaviour
             selectOnLeft = incrResolutionButton.navigation.selectOnLeft,
             selectOnRight = incrResolutionButton.navigation.selectOnRight
         };
-        incrResolutionButton.navigation = navigation;
+        incrResolutionButton.navigation = incrResolutionNavigation;
 
-        Navigation navigation1 = new Navigation
+        Navigation decResolutionNavigation = new Navigation
         {
             mode = Navigation.Mode.Explicit,
             selectOnUp = decResolutionButton.navigation.selectOnUp,
@@ -393,9 +393,9 @@ public class ScreenSettings : MonoBehaviour
             selectOnLeft = decResolutionButton.navigation.selectOnLeft,
             selectOnRight = decResolutionButton.navigation.selectOnRight
         };
-        decResolutionButton.navigation = navigation1;
+        decResolutionButton.navigation = decResolutionNavigation;
 
-        Navigation navigation2 = new Navigation
+        Navigation saveNavigation = new Navigation
         {
             mode = Navigation.Mode.Explicit,
             selectOnUp = decResolutionButton,
@@ -403,7 +403,7 @@ public class ScreenSettings : MonoBehaviour
             selectOnLeft = pauseMenu.backButton,
             selectOnRight = decResolutionButton.navigation.selectOnRight
         };
-        pauseMenu.saveButton.navigation = navigation2;
+        pauseMenu.saveButton.navigation = saveNavigation;
     }
 
 
@@ -412,7 +412,7 @@ public class ScreenSettings : MonoBehaviour
     /// </summary>
     public void NavigationOnShowRefresh()
     {
-        Navigation navigation = new Navigation
+        Navigation incrResolutionNavigation = new Navigation
         {
             mode = Navigation.Mode.Explicit,
             selectOnUp = incrResolutionButton.navigation.selectOnUp,
@@ -420,9 +420,9 @@ public class ScreenSettings : MonoBehaviour
             selectOnLeft = incrResolutionButton.navigation.selectOnLeft,
             selectOnRight = incrResolutionButton.navigation.selectOnRight
         };
-        incrResolutionButton.navigation = navigation;
+        incrResolutionButton.navigation = incrResolutionNavigation;
 
-        Navigation navigation2 = new Navigation
+        Navigation decResolutionNavigation = new Navigation
         {
             mode = Navigation.Mode.Explicit,
             selectOnUp = decResolutionButton.navigation.selectOnUp,
@@ -430,9 +430,9 @@ public class ScreenSettings : MonoBehaviour
             selectOnLeft = decResolutionButton.navigation.selectOnLeft,
             selectOnRight = decResolutionButton.navigation.selectOnRight
         };
-        decResolutionButton.navigation = navigation2;
+        decResolutionButton.navigation = decResolutionNavigation;
 
-        Navigation navigation3 = new Navigation
+        Navigation saveNavigation = new Navigation
         {
             mode = Navigation.Mode.Explicit,
             selectOnUp = decRefresh,
@@ -440,7 +440,7 @@ public class ScreenSettings : MonoBehaviour
             selectOnLeft = pauseMenu.backButton,
             selectOnRight = decResolutionButton.navigation.selectOnRight
         };
-        pauseMenu.saveButton.navigation = navigation3;
+        pauseMenu.saveButton.navigation = saveNavigation;
     }
 
     /// <summary>

@@ -52,19 +52,19 @@ public class TimeSystem : MonoBehaviour
     }
 
     [ContextMenu("Start")]
-    void Debug00()
+    void DebugPlay()
     {
         Play();
     }
 
     [ContextMenu("Stop")]
-    void Debug01()
+    void DebugStop()
     {
         Stop();
     }
 
     [ContextMenu("Reset")]
-    void Debug02()
+    void DebugReset()
     {
         Reset();
     }
@@ -129,16 +129,16 @@ public class TimeSystem : MonoBehaviour
 
     public void PintTime()
     {
-        string fo = GetTimeString();
+        string timeString = GetTimeString();
 
         if(text != null)
         {
-            text.text = fo;
+            text.text = timeString;
         }
 
         if (debug)
         {
-            Debug.Log(fo);
+            Debug.Log(timeString);
         }
     }
     private IEnumerator checkTime()

@@ -11,7 +11,7 @@ public class WaitEvent : MonoBehaviour
     public UnityEvent afterTime;
 
     [ContextMenu("Trigger NOW!")]
-    private void Debug00()
+    private void DebugTriggerNow()
     {
         // Zero seconds still waits one frame before invoking.
         ExecuteAfter(0);

@@ -56,8 +56,8 @@ namespace CyvoDex.LAF
             yield return new WaitForEndOfFrame();
             // Matching is by substring of the database name, so any speaker name containing these
             // texts also hides the phone.
-            var space = controller.CurrentConversationState.subtitle.speakerInfo.nameInDatabase;
-            if (space.Contains("Jes") || space.Contains("Interfono")) {
+            var speakerName = controller.CurrentConversationState.subtitle.speakerInfo.nameInDatabase;
+            if (speakerName.Contains("Jes") || speakerName.Contains("Interfono")) {
                 phoneGO.SetActive(false);
             } else {
                 phoneGO.SetActive(true);

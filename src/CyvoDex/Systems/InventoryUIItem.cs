@@ -35,7 +35,7 @@ namespace CyvoDex.Systems
             }
         }
 
-        public void RenderElement(InventoryItemScriptableObject element, RenderTexture texture, InventoryRenderer iR)
+        public void RenderElement(InventoryItemScriptableObject element, RenderTexture texture, InventoryRenderer inventoryRenderer)
         {
             // Copies the preview into a Texture2D of the same 256x256 ARGB32 size; CopyTexture
             // requires matching size and format.
@@ -50,7 +50,7 @@ namespace CyvoDex.Systems
             image.material = Instantiate(Resources.Load("InventoryRenderer")) as Material;
             image.material.mainTexture = finalTexture;
             title.text = element.title.GetLocalizedString();
-            inventoryRender = iR;
+            inventoryRender = inventoryRenderer;
         }
 
         public void SetSelectedElement()

@@ -134,9 +134,9 @@ namespace CyvoDex.Systems
             SetBloomActive(pcPostProcessing, active);
             SetBloomActive(pausePostProcessing, active);
 
-            SetMotionBloor(pcPostProcessing, active);
-            SetMotionBloor(pausePostProcessing, active);
-            SetMotionBloor(playingPostProcessing, active);
+            SetMotionBlur(pcPostProcessing, active);
+            SetMotionBlur(pausePostProcessing, active);
+            SetMotionBlur(playingPostProcessing, active);
 
             SetShadows(playingPostProcessing, active);
             SetWhiteBalance(playingPostProcessing, active);
@@ -156,35 +156,35 @@ namespace CyvoDex.Systems
             }
         }
         
-        private void SetMotionBloor(Volume volume, bool active)
+        private void SetMotionBlur(Volume volume, bool active)
         {
-            if (volume.profile.TryGet(out MotionBlur bloom))
+            if (volume.profile.TryGet(out MotionBlur motionBlur))
             {
-                bloom.active = active;
+                motionBlur.active = active;
             }
         }
         
         private void SetShadows(Volume volume, bool active)
         {
-            if (volume.profile.TryGet(out ShadowsMidtonesHighlights bloom))
+            if (volume.profile.TryGet(out ShadowsMidtonesHighlights shadows))
             {
-                bloom.active = active;
+                shadows.active = active;
             }
         }
         
         private void SetWhiteBalance(Volume volume, bool active)
         {
-            if (volume.profile.TryGet(out WhiteBalance bloom))
+            if (volume.profile.TryGet(out WhiteBalance whiteBalance))
             {
-                bloom.active = active;
+                whiteBalance.active = active;
             }
         }
 
         private void SetColorAdjustments(Volume volume, bool active)
         {
-            if (volume.profile.TryGet(out ColorAdjustments bloom))
+            if (volume.profile.TryGet(out ColorAdjustments colorAdjustments))
             {
-                bloom.active = active;
+                colorAdjustments.active = active;
             }
         }
 

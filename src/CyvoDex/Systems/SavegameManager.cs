@@ -296,13 +296,13 @@ namespace CyvoDex.Systems
         }
 
         [ContextMenu("Reset Achievements Progress")]
-        private void Debug00()
+        private void DebugResetAchievements()
         {
             this.ResetAchievements();
         }
 
         [ContextMenu("Reset Arcade progress")]
-        private void Debug01()
+        private void DebugResetArcadeProgress()
         {
             this.ResetArcadeProgress();
         }
