@@ -19,7 +19,7 @@ public class HelperTests
         return c;
     }
 
-    // J51: the arrow keys cycle the switcher's active child, wrapping both ways.
+    // The arrow keys cycle the switcher's active child, wrapping both ways.
     [Fact]
     public void UsecaseSwitcherCyclesChildren()
     {
@@ -38,7 +38,7 @@ public class HelperTests
         World.NoErrors();
     }
 
-    // J45: the phone hides for Jes/Interfono speakers; Skip completes the typing, then continues; the detector passes on the code.
+    // The phone hides for Jes/Interfono speakers; Skip completes the typing, then continues; the detector passes on the code.
     [Fact]
     public void DialogueHelpers()
     {
@@ -75,7 +75,7 @@ public class HelperTests
         World.NoErrors();
     }
 
-    // J47: GameEvent reaches enabled listeners only; the raiser waits its delay; the checklist needs every event; lights events.
+    // GameEvent reaches enabled listeners only; the raiser waits its delay; the checklist needs every event; lights events.
     [Fact]
     public void GameEventsReachTheirListeners()
     {
@@ -112,7 +112,7 @@ public class HelperTests
         World.NoErrors();
     }
 
-    // J48: timed, trigger, force, particle, director and player-steps events fire when their condition is met.
+    // Timed, trigger, force, particle, director and player-steps events fire when their condition is met.
     [Fact]
     public void TimedAndPhysicsEvents()
     {
@@ -172,7 +172,7 @@ public class HelperTests
         World.NoErrors();
     }
 
-    // J49: billboard, tweens, ad scroll, material swap, texture localization, saving indicator, fade and complete panel.
+    // Billboard, tweens, ad scroll, material swap, texture localization, saving indicator, fade and complete panel.
     [Fact]
     public void VisualHelpers()
     {

@@ -53,7 +53,7 @@ public class InventoryUiTests
         EngineLoop.Step();
     }
 
-    // J22: the Inventory key shows the saved items paused, a click shows one, Back closes, an item action adds one.
+    // The Inventory key shows the saved items paused, a click shows one, Back closes, an item action adds one.
     [Fact]
     public void InventoryKeyShowsSavedItemsAndActionAddsOne()
     {
@@ -109,7 +109,7 @@ public class InventoryUiTests
         World.NoErrors();
     }
 
-    // J23: queued notifications show one after another for 4 s each (plus 1 s to hide), a translated one from its table.
+    // Queued notifications show one after another for 4 s each (plus 1 s to hide), a translated one from its table.
     [Fact]
     public void NotificationsShowInTurn()
     {
@@ -133,7 +133,7 @@ public class InventoryUiTests
         World.NoErrors();
     }
 
-    // J24: the panel fades its tips in, and the Run key fades the run tip out.
+    // The panel fades its tips in, and the Run key fades the run tip out.
     [Fact]
     public void TutorialTipsShowAndRunHidesRunTip()
     {
@@ -163,7 +163,7 @@ public class InventoryUiTests
         World.NoErrors();
     }
 
-    // J25: the quest shows at start and on the Journal key; JournalPressEvent fires its events, once when triggerJustOnce.
+    // The quest shows at start and on the Journal key; JournalPressEvent fires its events, once when triggerJustOnce.
     [Fact]
     public void JournalKeyShowsQuestAndFiresEvents()
     {
@@ -188,7 +188,7 @@ public class InventoryUiTests
         World.NoErrors();
     }
 
-    // J26: a screen pauses, takes the camera, enables its canvas and raises its event; Back gives control back; e-mails laid out.
+    // A screen pauses, takes the camera, enables its canvas and raises its event; Back gives control back; e-mails laid out.
     [Fact]
     public void ScreenTakesCameraAndBackGivesControlBack()
     {
@@ -255,7 +255,7 @@ public class InventoryUiTests
         World.NoErrors();
     }
 
-    // J27: clicking a long text pauses and shows its title and body; Interact, or Back, closes it.
+    // Clicking a long text pauses and shows its title and body; Interact, or Back, closes it.
     [Fact]
     public void LongTextOpensPausedAndClosesOnInteractOrBack()
     {
@@ -290,7 +290,7 @@ public class InventoryUiTests
         World.NoErrors();
     }
 
-    // J28: a note within 5 units shows its definition, hides on exit or beyond 5, follows the locale; subtitle size follows the setting.
+    // A note within 5 units shows its definition, hides on exit or beyond 5, follows the locale; subtitle size follows the setting.
     [Fact]
     public void InformationNoteShowsDefinitionInSubtitles()
     {

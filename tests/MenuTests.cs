@@ -55,7 +55,7 @@ public class MenuTests
         EngineLoop.Run(0.1f);
     }
 
-    // J16: Pause opens the pause menu, the settings tabs show, Back leaves them and the menu, a removed device pauses, Main menu loads.
+    // Pause opens the pause menu, the settings tabs show, Back leaves them and the menu, a removed device pauses, Main menu loads.
     [Fact]
     public void PauseMenuStopsTimeAndBackResumes()
     {
@@ -105,7 +105,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J17: the exit panel shows an exit line of the current locale, never the same line twice in a row.
+    // The exit panel shows an exit line of the current locale, never the same line twice in a row.
     [Fact]
     public void ExitPanelShowsAnotherLocalizedLine()
     {
@@ -131,7 +131,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J18: the credits scroll from 1 to 0 over timeToScroll and close 8 s later; Back closes them at once.
+    // The credits scroll from 1 to 0 over timeToScroll and close 8 s later; Back closes them at once.
     [Fact]
     public void CreditsScrollThenClose()
     {
@@ -161,7 +161,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J36: gamepad input after the keyboard switches to CONTROLLER (event, GameEvent, DeviceSpecific), keyboard input switches back.
+    // Gamepad input after the keyboard switches to CONTROLLER (event, GameEvent, DeviceSpecific), keyboard input switches back.
     [Fact]
     public void DeviceFollowsInput()
     {
@@ -194,7 +194,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J37: a short vibration stops after 0.2 s and runs only with vibration on; OnEnableVibration vibrates until disabled, ten seconds at most.
+    // A short vibration stops after 0.2 s and runs only with vibration on; OnEnableVibration vibrates until disabled, ten seconds at most.
     [Fact]
     public void GamepadVibratesOnlyWhenOn()
     {
@@ -221,7 +221,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J46: pause and play cross-fade the volumes; the saved post-processing and outline flags apply; the drink effect shows only without post-processing.
+    // Pause and play cross-fade the volumes; the saved post-processing and outline flags apply; the drink effect shows only without post-processing.
     [Fact]
     public void PostProcessingFollowsPauseAndSettings()
     {
@@ -264,7 +264,7 @@ public class MenuTests
         World.NoErrors();
     }
 
-    // J50: OpenLink's button opens its URL; QuitButton's button and SceneLoader.QuitGame end the game.
+    // OpenLink's button opens its URL; QuitButton's button and SceneLoader.QuitGame end the game.
     [Fact]
     public void LinkOpensAndQuitEnds()
     {

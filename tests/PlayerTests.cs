@@ -89,7 +89,7 @@ public class PlayerTests
         return aim;
     }
 
-    // J29: Move walks the controller forward with footsteps; Run and ToggleRun are faster; a heavy object in hand slows it.
+    // Move walks the controller forward with footsteps; Run and ToggleRun are faster; a heavy object in hand slows it.
     [Fact]
     public void MoveRunAndToggleRunMoveThePlayerAndWeightSlowsIt()
     {
@@ -121,7 +121,7 @@ public class PlayerTests
         World.NoErrors();
     }
 
-    // J30: the mouse turns pitch (clamped) and yaw by mouseSensitivity, the stick by gamePadSensitivity; the crosshair fades in over the crate.
+    // The mouse turns pitch (clamped) and yaw by mouseSensitivity, the stick by gamePadSensitivity; the crosshair fades in over the crate.
     [Fact]
     public void LookTurnsCameraAndBodyAndCrosshairFadesInOverGrabbable()
     {
@@ -143,7 +143,7 @@ public class PlayerTests
         World.NoErrors();
     }
 
-    // J31: Grab picks up the crate in reach and pulls it to the hand, releasing drops it, Throw charges and throws it; inverted swaps them.
+    // Grab picks up the crate in reach and pulls it to the hand, releasing drops it, Throw charges and throws it; inverted swaps them.
     [Fact]
     public void GrabCarryDropAndThrowAndInvertedControlsSwap()
     {
@@ -180,7 +180,7 @@ public class PlayerTests
         World.NoErrors();
     }
 
-    // J32: hovering shows the outline and after 0.5 s the prompt; Interact clicks once a press within the cooldown; the button moves back; the guided outline follows the distance.
+    // Hovering shows the outline and after 0.5 s the prompt; Interact clicks once a press within the cooldown; the button moves back; the guided outline follows the distance.
     [Fact]
     public void InteractableHoverPromptClickCooldownAndGuidedOutline()
     {
@@ -241,7 +241,7 @@ public class PlayerTests
         World.NoErrors();
     }
 
-    // J33: a 50-duro collectible is collected for good, pays the savegame and counts BankAccount up; shelf items show only what is collected.
+    // A 50-duro collectible is collected for good, pays the savegame and counts BankAccount up; shelf items show only what is collected.
     [Fact]
     public void CollectibleIsCollectedForGoodAndCountsTheMoneyUp()
     {
@@ -277,7 +277,7 @@ public class PlayerTests
         World.NoErrors();
     }
 
-    // J34: a switched door starts locked (red lamps), refuses to open, unlocks by its switch (green lamps), then opens once; by checkpoint it opens silently.
+    // A switched door starts locked (red lamps), refuses to open, unlocks by its switch (green lamps), then opens once; by checkpoint it opens silently.
     [Fact]
     public void LockedDoorOpensAfterItsSwitchAndSilentlyByCheckpoint()
     {
@@ -321,7 +321,7 @@ public class PlayerTests
         World.NoErrors();
     }
 
-    // J35: the keypad fires onPasswordIsCorrect for 1234, clears and fires onPasswordIsIncorrect for a wrong code, restarts on a fifth digit and clears after 12 s.
+    // The keypad fires onPasswordIsCorrect for 1234, clears and fires onPasswordIsIncorrect for a wrong code, restarts on a fifth digit and clears after 12 s.
     [Fact]
     public void KeypadChecksThePasswordAndClears()
     {

@@ -52,7 +52,7 @@ public class SavegameTests
     [Fact]
     public void SteamSavegameIsPerUserAndSpendingUnlocksAchievement37()
     {
-        // J8: with Steam the file is savegame-<steam id>.dat; spending 100000 unlocks achievement37.
+        // With Steam the file is savegame-<steam id>.dat; spending 100000 unlocks achievement37.
         World.Fresh(true);
         var a37 = ScriptableObject.CreateInstance<AchievementInfoScriptableObject>();
         a37.achievementID = "achievement37";

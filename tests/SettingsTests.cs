@@ -53,7 +53,7 @@ public class SettingsTests
         return p;
     }
 
-    // J1: the first start writes and applies the defaults; the next one applies what is in the files and raises onSettingsLoaded.
+    // The first start writes and applies the defaults; the next one applies what is in the files and raises onSettingsLoaded.
     [Fact]
     public void StartCreatesDefaultsThenAppliesSavedSettings()
     {
@@ -89,7 +89,7 @@ public class SettingsTests
         World.NoErrors();
     }
 
-    // J2: quality wraps from the last level to the first and shows its label; post-processing flips; SaveSettings applies and writes.
+    // Quality wraps from the last level to the first and shows its label; post-processing flips; SaveSettings applies and writes.
     [Fact]
     public void GraphicsPanelWrapsQualityAndSaves()
     {
@@ -108,7 +108,7 @@ public class SettingsTests
         World.NoErrors();
     }
 
-    // J3: the display panel applies resolution, vsync and refresh at once and keeps them in the temporary config.
+    // The display panel applies resolution, vsync and refresh at once and keeps them in the temporary config.
     [Fact]
     public void ScreenPanelAppliesAtOnce()
     {
@@ -130,7 +130,7 @@ public class SettingsTests
         World.NoErrors();
     }
 
-    // J4: the sound sliders set the mixer in dB and the temporary config; SaveSettings writes them.
+    // The sound sliders set the mixer in dB and the temporary config; SaveSettings writes them.
     [Fact]
     public void SoundSlidersSetMixerAndSave()
     {
@@ -150,7 +150,7 @@ public class SettingsTests
         World.NoErrors();
     }
 
-    // J5: the game panel switches the language live, flips its toggles (inverted controls rebinds the aim) and writes GameSettings.json.
+    // The game panel switches the language live, flips its toggles (inverted controls rebinds the aim) and writes GameSettings.json.
     [Fact]
     public void GamePanelSwitchesLanguageTogglesAndSaves()
     {
@@ -183,7 +183,7 @@ public class SettingsTests
         World.NoErrors();
     }
 
-    // J6: the controls panel shows itself and swaps the gamepad view with the keyboard and mouse views.
+    // The controls panel shows itself and swaps the gamepad view with the keyboard and mouse views.
     [Fact]
     public void ControlsPanelShowsAndToggles()
     {
@@ -197,7 +197,7 @@ public class SettingsTests
         Assert.Equal((true, false, false), (pad.activeSelf, keys.activeSelf, mouse.activeSelf));
     }
 
-    // J7: the Steam client's language picks the startup locale; an unmapped one leaves the choice to Localization's first locale.
+    // The Steam client's language picks the startup locale; an unmapped one leaves the choice to Localization's first locale.
     [Fact]
     public void SteamLanguagePicksStartupLocale()
     {

@@ -44,7 +44,7 @@ public class SteamTests
     [Fact]
     public void DebugKeysGiveMoneyOnceAndResetProgress()
     {
-        // J9: debug keys give money once and reset progress.
+        // Debug keys give money once and reset progress.
         World.Fresh();
         var a1 = ScriptableObject.CreateInstance<AchievementInfoScriptableObject>();
         a1.achievementID = "a1";
@@ -80,7 +80,7 @@ public class SteamTests
     [Fact]
     public void AchievementsAreCreatedIncrementedAndUnlockedOnSteam()
     {
-        // J10: achievements created, incremented, unlocked on Steam.
+        // Achievements created, incremented, unlocked on Steam.
         World.Fresh(true);
         var a = new[] { ScriptableObject.CreateInstance<AchievementInfoScriptableObject>(), ScriptableObject.CreateInstance<AchievementInfoScriptableObject>() };
         a[0].achievementID = "a1";
@@ -112,7 +112,7 @@ public class SteamTests
     [Fact]
     public void SteamLinkReadsUserFindsBoardsAndUploadsKeepBest()
     {
-        // J11: Steam user, four leaderboards, keep-best duros upload.
+        // Steam user, four leaderboards, keep-best duros upload.
         World.Fresh(true);
         string[] boards = { "arcade_records_easy", "arcade_records_medium", "arcade_records_hard", Duros };
         for (int i = 0; i < 4; i++) SteamClientHost.SetLeaderboardScore(boards[i], Me, 10 + i);
@@ -142,7 +142,7 @@ public class SteamTests
     [Fact]
     public void ArcadeStatsPagesRowsAndColoursMine()
     {
-        // J12: leaderboard browser rows, own colour, paging.
+        // Leaderboard browser rows, own colour, paging.
         World.Fresh(true);
         for (ulong u = 1; u <= 11; u++)
         {
@@ -192,7 +192,7 @@ public class SteamTests
     [Fact]
     public void TopLeaderboardFillsTheTopThree()
     {
-        // J13: top three frames.
+        // Top three frames.
         World.Fresh(true);
         for (ulong u = 1; u <= 4; u++)
         {
@@ -220,7 +220,7 @@ public class SteamTests
     [Fact]
     public void SteamNameAndPictureOrPlaceholder()
     {
-        // J14: Steam name and picture, placeholder without Steam.
+        // Steam name and picture, placeholder without Steam.
         foreach (bool running in new[] { true, false })
         {
             World.Fresh(running);

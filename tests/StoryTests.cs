@@ -44,7 +44,7 @@ public class StoryTests
         };
     }
 
-    [Fact] // J15
+    [Fact]
     public void LoadingScreenShowsTipsAndSkipActivatesTheScene()
     {
         World.Fresh();
@@ -81,7 +81,7 @@ public class StoryTests
         World.NoErrors();
     }
 
-    [Fact] // J19
+    [Fact]
     public void ChapterSelectionUnlocksSetsInventorySavesAndLoadsTheChapter()
     {
         World.Fresh();
@@ -140,7 +140,7 @@ public class StoryTests
         World.NoErrors();
     }
 
-    [Fact] // J20
+    [Fact]
     public void SavedCheckpointMovesThePlayerAndTheSceneChangerSavesTheNextChapter()
     {
         World.Fresh();
@@ -196,7 +196,7 @@ public class StoryTests
         World.NoErrors();
     }
 
-    [Fact] // J21
+    [Fact]
     public void ChapterTitleAndDayTypewriterShowTheLocalizedChapterTexts()
     {
         World.Fresh();

@@ -31,7 +31,7 @@ public class WorldTests
         EngineLoop.Run(0.05f);
     }
 
-    [Fact] // J38
+    [Fact]
     public void RatPatrolsFleesDiesFromHitsAndCountsWhenReturned()
     {
         var ach = ScriptableObject.CreateInstance<AchievementInfoScriptableObject>();
@@ -127,7 +127,7 @@ public class WorldTests
         World.NoErrors();
     }
 
-    [Fact] // J39
+    [Fact]
     public void PlayerInBirdAreaSendsItsBirdsToTheirTargetsOnce()
     {
         World.Fresh();
@@ -166,7 +166,7 @@ public class WorldTests
         World.NoErrors();
     }
 
-    [Fact] // J40
+    [Fact]
     public void SunLightRunsTheDayAndStreetSoundsFollowIt()
     {
         World.Fresh();
@@ -211,7 +211,7 @@ public class WorldTests
         World.NoErrors();
     }
 
-    [Fact] // J41
+    [Fact]
     public void SetSunPositionTurnsAroundItsRightAxis()
     {
         World.Fresh();
@@ -226,7 +226,7 @@ public class WorldTests
         Assert.True(Vector3.Distance(Quaternion.AngleAxis(30, right) * forward, sun.forward) < 1e-2f);
     }
 
-    [Fact] // J42
+    [Fact]
     public void WeatherShowsItsParticlesAndThunderFlickersOnce()
     {
         Scene();
@@ -262,7 +262,7 @@ public class WorldTests
         World.NoErrors();
     }
 
-    [Fact] // J43
+    [Fact]
     public void TimeSystemCountsDownWhileRunningAtItsSpeed()
     {
         World.Fresh();
@@ -284,7 +284,7 @@ public class WorldTests
         Assert.Equal("00:34", clock.text.text);
     }
 
-    [Fact] // J44
+    [Fact]
     public void AudioManagerPlaysMusicSoundsAndAlerts()
     {
         Scene();
