@@ -370,11 +370,11 @@ namespace CyvoDex.Audio
 
         /// <summary>
         /// Restarts only when nothing is playing or a different song is asked for, so asking for
-        /// the current song again does not cut it off. The names are compared as strings.
+        /// the current song again does not cut it off.
         /// </summary>
         public void PlayMusicClip(MusicType type)
         {
-            if (!musicAudio.isPlaying || !currentSong.ToString().Equals(type.ToString()))
+            if (!musicAudio.isPlaying || currentSong != type)
             {
                 // The song playing fades out in PlayNextSong before the new one starts.
                 StartCoroutine(PlayNextSong(type, true));
